@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+
+using Redemption;
+using Zaltenor.SmartFormats.Converters.MSOffice;
+using Zaltenor.SmartFormats.UIHelper;
+
+namespace Zaltenor.SmartFormats.Converters
+{
+    internal sealed class ConverterChain : IConverter, IDisposable
+    {
+        List<IConverter> cnvlist = new List<IConverter>();
+        internal ConverterChain()
+        {
+        }
+        #region IConverter Members
+        string _tempFolder;
+        public string TempFolder
+        {
+            get
+            {
+                return _tempFolder;
+            }
+            set
+            {
+                this._tempFolder = value;
+                foreach (IConverter c in cnvlist)
+                    c.TempFolder = value;
+            }
+        }
+        public Microsoft.Office.Interop.Outlook._Application App	{
+		    get;
+		    set;
+        }
+        public RDOSession RdoSession { get; set; }
+        public ExportToHTMLDelegate ExportToHTML { get; set; }
+        public Func<string, RDOMail, List<AttachmentInfo>> SaveAttachments { get; set; }
+        public string PdfFileName { get; set; }
+        public Func<IConvData, string, List<AttachmentInfo>, RDOMail,  IConvData> IncludeAttachments { get; set; }
+        
+        public Zaltenor.Toys.PropertyStorage Properties
+        {
+            get
+            {
+                if (cnvlist.Count > 0)
+                    return cnvlist[cnvlist.Count - 1].Properties;
+                return new Toys.PropertyStorage();
+            }
+            set
+            {
+                if (cnvlist.Count > 0)
+                    cnvlist[cnvlist.Count - 1].Properties = value;
+            }
+        }
+
+        public IConvData Convert(IConvData data)
+        {
+            if (cnvlist.Count == 1)
+                return cnvlist[0].Convert(data);
+
+            bool begin = true;
+            foreach (IConverter ic in cnvlist)
+            {
+                try
+                {
+                    IConvData data1 = ic.Convert(data);
+                    if (data1 != null)
+                    {
+                        data1.BrCumbElem = data.BrCumbElem;
+                        if (!begin)
+                        {
+                            data.Dispose();
+                            data = null;
+                        }
+                        begin = false;
+                        data = data1;
+                    }
+                    else
+                    {
+                        if (!begin)
+                        {
+                            data.Dispose();
+                            data = null;
+                        }
+                        begin = false;
+                        return null;
+                    }
+                }
+                finally
+                {
+                    if (ic != null)
+                    {
+                        ic.Dispose();
+                        System.GC.Collect();
+                    }
+                }
+            }
+            return data;
+        }
+        #endregion
+        #region IDisposable Members
+        public void Dispose()
+        {
+            foreach (IConverter ic in cnvlist)
+                ic.Dispose();
+        }
+        #endregion
+        internal void AddConverter(IConverter ic)
+        {
+            cnvlist.Add(ic);
+        }
+    }
+}

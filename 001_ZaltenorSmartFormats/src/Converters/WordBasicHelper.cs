@@ -1,0 +1,9 @@
+namespace Zaltenor.SmartFormats.Converters
+{
+    /// <summary>
+    /// класс, получающий доступ к макросам Word Bassic
+    /// </summary>
+    public class WordBasicHelper
+    {
+    }
+}
