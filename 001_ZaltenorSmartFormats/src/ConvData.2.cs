@@ -14,6 +14,7 @@ namespace Zaltenor.SmartFormats
         Empty = 0,
         File = 1,
         Stream = 2,
+        Memory = Stream,
         All = File | Stream
     }
 

@@ -6,8 +6,6 @@ using Zaltenor.SmartFormats.Agents;
 using Zaltenor.SmartFormats.Accumulators;
 using Zaltenor.SmartFormats.Converters;
 using Zaltenor.SmartFormats.Mergers;
-using Zaltenor.SmartFormats.UIHelper;
-using Zaltenor.SmartFormats.Converters.Pdf;
 using EvoPdf;
 using Zaltenor.SmartFormats.Converters.MSOffice;
 
@@ -570,6 +568,7 @@ namespace Zaltenor.SmartFormats
             if (!OnlineViewerSupport)
             {
                 this.RegisterAgent(new UniAgent<Html2Txt>("html", "txt", 3));
+                this.RegisterAgent(new Pdf2TxtAgent());
                 try
                 {
                     HelperWord.Register(this);

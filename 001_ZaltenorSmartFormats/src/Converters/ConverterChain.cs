@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Redemption;
 using Zaltenor.SmartFormats.Converters.MSOffice;
-using Zaltenor.SmartFormats.UIHelper;
 
 namespace Zaltenor.SmartFormats.Converters
 {

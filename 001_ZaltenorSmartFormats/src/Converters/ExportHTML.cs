@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Redemption;
-using Zaltenor.Toys.Extensions;
 using System.Windows.Forms;
 using Zaltenor.Toys;
 

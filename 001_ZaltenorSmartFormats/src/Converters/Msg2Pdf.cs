@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Zaltenor.Toys;
-using Zaltenor.Toys.Extensions;
 using System.Runtime.InteropServices;
 using Redemption;
 using System.Security;

@@ -86,8 +86,8 @@ namespace Zaltenor.SmartFormats.Converters
                 defaultPageSize = 0;
             }
             properties.Add("PageSize", new Property(defaultPageSize, pageSizes.ToArray(), Localizer.Desc_PageSize));
-            properties.Add("CustomPageWidth", new Property("", Property.ValueType.Double, Localizer.Desc_CustomPageWidth));
-            properties.Add("CustomPageHeight", new Property("", Property.ValueType.Double, Localizer.Desc_CustomPageHeight));
+            properties.Add("CustomPageWidth", new Property("", Property.ValueType.Float, Localizer.Desc_CustomPageWidth));
+            properties.Add("CustomPageHeight", new Property("", Property.ValueType.Float, Localizer.Desc_CustomPageHeight));
             properties.Add("Orientation", new Property(0, new string[] { "Portrait", "Landscape" }, Localizer.Desc_Orientation));
             //PDF / A
             properties.Add("ISO 19005-1 (PDF/A)", new Property(false, "ISO 19005-1 compliant (PDF/A)"));

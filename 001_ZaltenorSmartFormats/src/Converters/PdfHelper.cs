@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Drawing;
 using DebenuPDFLibraryDLL0914;
 using EvoPdf;
+using Zaltenor.Toys;
 
 
 namespace Zaltenor.SmartFormats.Converters

@@ -82,12 +82,12 @@ namespace Zaltenor.SmartFormats.Converters
 
             properties.Add(
                 "Height",
-                new Property("", Property.ValueType.Integer, Localizer.Desc_Height)
+                new Property("", Property.ValueType.Int, Localizer.Desc_Height)
             );
 
             properties.Add(
                 "Width",
-                new Property("", Property.ValueType.Integer, Localizer.Desc_Width)
+                new Property("", Property.ValueType.Int, Localizer.Desc_Width)
             );
         }
 

@@ -29,7 +29,7 @@ namespace Zaltenor.SmartFormats.Converters
         {
             // Cloned so the properties added below do not change the shared html defaults.
             Properties = (PropertyStorage)Factory.DefaultProperties("html").Clone();
-            Properties.Add("ImagesOutPath", new Property(string.Empty, Property.ValueType.DirectoryPath,
+            Properties.Add("ImagesOutPath", new Property(string.Empty, Property.ValueType.Folder,
                                                          Localizer.Desc_ImagesOutPath));
             Properties.Add("ImagesFileNamePattern", new Property(string.Empty, Localizer.Desc_ImagesFileNamePattern));
         }
