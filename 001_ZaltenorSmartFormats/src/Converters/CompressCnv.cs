@@ -34,6 +34,54 @@ namespace Zaltenor.SmartFormats.Converters
         private void zip_Warning(string sFilename, XceedZipLib.xcdWarning xWarning)
         {
         }
+
+        /// <summary>
+        /// Packs the input (its file, or its stream saved under its source's name) with the
+        /// FileList entries into a temporary zip file, which is deleted with the result.
+        /// </summary>
+        public override IConvData Convert(IConvData data)
+        {
+            string input;
+            IConvData saved = null;
+            if ((data.Status & ConvDataState.File) != 0)
+            {
+                input = data.FileName;
+            }
+            else
+            {
+                string name = String.IsNullOrEmpty(data.Source) ? "data" : Path.GetFileName(data.Source);
+                input = Path.Combine(Zaltenor.Toys.TempFolder.CreateFolder(), name);
+                data.Save(input);
+                saved = ConvData.HoldFile(input);
+            }
+
+            try
+            {
+                XceedZipLib.XceedZip zip = new XceedZipLib.XceedZip();
+                Tune(zip);
+                zip.Warning += (file, warning) => zip_Warning(file, (XceedZipLib.xcdWarning)warning);
+                zip.BasePath = Properties["BasePath"].Value;
+                zip.AddFilesToProcess(input);
+                foreach (string entry in Properties["FileList"].ValueToArray())
+                {
+                    // An empty list reads back as one empty entry.
+                    if (!String.IsNullOrEmpty(entry))
+                        zip.AddFilesToProcess(entry);
+                }
+                zip.ZipFilename = Path.Combine(Zaltenor.Toys.TempFolder.CreateFolder(),
+                    Path.GetFileNameWithoutExtension(input) + ".zip");
+
+                XceedZipLib.xcdError result = zip.Zip();
+                if (result != XceedZipLib.xcdError.xerSuccess)
+                    throw new Exception("Zip convert: " + result);
+                return ConvData.HoldFile(zip.ZipFilename);
+            }
+            finally
+            {
+                if (saved != null)
+                    saved.Dispose();
+            }
+        }
     
         /// <summary>
         /// Copies the optional compression properties onto the zip component.
