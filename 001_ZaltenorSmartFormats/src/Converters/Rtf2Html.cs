@@ -76,7 +76,7 @@ namespace Zaltenor.SmartFormats.Converters
                 RtfParser parser = new RtfParser(structureBuilder);
                 parser.IgnoreContentAfterRootGroup = true; // performance issue if binary data is polluting the data source stream
 
-                parser.Parse(new RtfSource(data.Stream));
+                parser.Parse(new RtfSource((data.Status & ConvDataState.Stream) != 0 ? data.Stream : new MemoryStream(File.ReadAllBytes(data.FileName))));
                 rtfStructure = structureBuilder.StructureRoot;
 
             }
