@@ -131,6 +131,67 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
             
         }
 
+        /// <summary>
+        /// Opens the workbook in this converter's Excel, applies the settings and exports it to a
+        /// temporary file that the result holds. A setting HandleProperties refuses gives null. Data
+        /// held in memory is first written to a temporary file with the source extension, as Excel
+        /// opens files only. Excel's export takes no PDF/A switch, so genPdfA is not passed on.
+        /// </summary>
+        public override IConvData Convert(IConvData data)
+        {
+            string fileName;
+            IConvData holdedFile = null;
+            if ((data.Status & ConvDataState.File) == 0)
+            {
+                fileName = GetTmpFileName(_format_from);
+                data.Save(fileName);
+                holdedFile = ConvData.HoldFile(fileName);
+            }
+            else
+            {
+                fileName = data.FileName;
+            }
+
+            object missing = System.Type.Missing;
+            Office.Workbook workBook = null;
+            try
+            {
+                if (this.excel == null)
+                {
+                    this.excel = new Office.ApplicationClass();
+                }
+                workBook = OpenDocument(fileName);
+                if (!HandleProperties(workBook))
+                {
+                    return null;
+                }
+
+                string outFile = GetTmpFileName(_format_to);
+                Office.XlFixedFormatType type = (_format_to == "xps") ?
+                    Office.XlFixedFormatType.xlTypeXPS : Office.XlFixedFormatType.xlTypePDF;
+                workBook.ExportAsFixedFormat(
+                    type, outFile, missing, true, false, missing, missing, false, missing);
+                return ConvData.HoldFile(outFile);
+            }
+            finally
+            {
+                if (workBook != null)
+                {
+                    workBook.Close(false, missing, missing);
+                }
+                if (holdedFile != null)
+                {
+                    holdedFile.Dispose();
+                }
+            }
+        }
+
+        string GetTmpFileName(string format)
+        {
+            string path = Zaltenor.Toys.TempFolder.CreateFolder();
+            return System.IO.Path.Combine(path, System.IO.Path.GetRandomFileName() + "." + format);
+        }
+
         public void CloseDocument(Microsoft.Office.Interop.Excel.Workbook workBook)
         {
         }
