@@ -384,7 +384,7 @@ namespace Zaltenor.SmartFormats.Mergers
 			if (target == null)
 				return;
 
-			if (target.tagName.Equals(tag, StringComparison.InvariantCultureIgnoreCase) && target.className != null &&
+			if ((tag.Length == 0 || target.tagName.Equals(tag, StringComparison.InvariantCultureIgnoreCase)) && target.className != null &&
 			    target.className.Equals(className, StringComparison.InvariantCultureIgnoreCase))
 				target.className = newClassName;
 
@@ -417,7 +417,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				for (int j = 0; j < style.imports.length; j++)
 				{
 					object oj = j;
-					new_style.addImport(style.imports.item(ref oj).ToString(), -1);
+					new_style.addImport(((IHTMLStyleSheet)style.imports.item(ref oj)).href, -1);
 				}
 				//Mice rules
 				for (int i = 0; i < style.rules.length; i++)
@@ -439,7 +439,7 @@ namespace Zaltenor.SmartFormats.Mergers
 						tag = ids[0];
 
 					// A bare tag rule such as "p" is given a generated class applied only inside
-					// target, so it cannot style the other page's elements.
+					// target, and is not copied as it stands, so it cannot style the other page's elements.
 					if (ids.Length == 1 && !sel.StartsWith("."))
 					{
 						if (attrs != null)
@@ -451,6 +451,7 @@ namespace Zaltenor.SmartFormats.Mergers
 								AddClassToTree(target, tag, generic_cls);
 								string generic_sel = tag + "." + generic_cls;
 								new_style.addRule(generic_sel, attrs.cssText, -1);
+								continue;
 							}
 						}
 					}
