@@ -78,7 +78,7 @@ namespace Zaltenor.SmartFormats
         {
             get
             {
-                if (this._doc != null)
+                if (this._doc == null)
                     return true;
                 return false;
             }
