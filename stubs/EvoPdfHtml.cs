@@ -208,8 +208,8 @@ namespace EvoPdf
             foreach (string line in text.ToString().Split('\n'))
                 lines.Add(kind == "pre" ? line.TrimEnd() : line.Trim());
             text.Length = 0;
-            string s = string.Join("\n", lines).Trim('\n', ' ', '\t');
-            if (s.Length == 0)
+            string s = string.Join("\n", lines).Trim('\n');
+            if (s.Trim().Length == 0)
                 return;
             Font font;
             if (kind == "title" || kind == "h1")

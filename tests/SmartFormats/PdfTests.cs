@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using EvoPdf;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -179,9 +180,9 @@ namespace Zaltenor.Tests
             string saved = Path.Combine(dir, "book.pdf");
             all.Save(saved);
             Assert.Equal(read.PageCount, PdfHelper.DocumentFromData(ConvData.CreateFromFile(saved)).Pages.Count);
-            PdfSharp.Pdf.PdfDocument headed = Read(ConvData.CreateFromFile(PdfHelper.AddHtmlHeaderToExcelDoc(saved, "Sheet1.xls")));
-            Assert.Equal(read.PageCount, headed.PageCount);
-            Assert.Equal(read.PageCount, Text(headed).Split('\n').Count(s => s == "Sheet1.xls"));
+            string headed = PdfHelper.AddHtmlHeaderToExcelDoc(saved, "Sheet1.xls");
+            Assert.Equal(read.PageCount, PdfReader.Open(headed, PdfDocumentOpenMode.Import).PageCount);
+            Assert.Equal(read.PageCount, Regex.Matches(PdfTextExtractor.GetText(headed), "Sheet1\\.xls ").Count);
         }
 
         [Fact]

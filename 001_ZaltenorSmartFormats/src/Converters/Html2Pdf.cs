@@ -1,14 +1,152 @@
 using System;
+using System.IO;
+using System.Reflection;
+using EvoPdf;
+using Zaltenor.Export;
 
 namespace Zaltenor.SmartFormats.Converters
 {
-    // Placeholder until the HTML to PDF work lands.
+    /// <summary>
+    /// Converts an HTML file to PDF through EvoPdf, writing memory-held input to a temporary file
+    /// first. Page size, orientation, PDF/A and the document information come from the "pdf"
+    /// properties.
+    /// </summary>
     internal class Html2Pdf : BaseConverter
     {
-        public override IConvData Convert(IConvData data) { throw new NotImplementedException(); }
+        public Html2Pdf()
+        {
+            Properties = Factory.DefaultProperties("pdf");
+        }
+
+        /// <summary>
+        /// Extension of the temporary file that memory-held input is written to; the converter reads
+        /// the file by its extension.
+        /// </summary>
+        protected virtual string Extension
+        {
+            get { return "html"; }
+        }
+
+        public override IConvData Convert(IConvData data)
+        {
+            string fileName = string.Empty;
+            IConvData holdedFile = null;
+            // Memory-held data has no file to render, so it is saved to a temporary file that is held
+            // until conversion ends.
+            if ((data.Status & ConvDataState.File) == 0)
+            {
+                fileName = GetTmpFileName(Extension);
+                data.Save(fileName);
+                holdedFile = ConvData.HoldFile(fileName);
+            }
+            else
+                fileName = data.FileName;
+
+            try
+            {
+                HtmlToPdfConverter pdfConverter = new HtmlToPdfConverter();
+                pdfConverter.LicenseKey = Const.EvoPDFLicenseKey;
+                HandleProperties(pdfConverter);
+
+                // The proxy is used only when a host is set and the port is within 1 to 65535.
+                if (!string.IsNullOrEmpty(Factory.PdfProxyHost) && Factory.PdfProxyPort > 0 && Factory.PdfProxyPort <= 65535)
+                {
+                    pdfConverter.ProxyOptions.Type = NetworkProxyType.Http;
+                    pdfConverter.ProxyOptions.HostName = Factory.PdfProxyHost;
+                    pdfConverter.ProxyOptions.PortNumber = Factory.PdfProxyPort;
+                    if (!string.IsNullOrEmpty(Factory.PdfProxyUser))
+                        pdfConverter.ProxyOptions.Username = Factory.PdfProxyUser;
+                    if (!string.IsNullOrEmpty(Factory.PdfProxyPassword))
+                        pdfConverter.ProxyOptions.Password = Factory.PdfProxyPassword;
+                }
+
+                // The breadcrumb, for example "a.msg->b.doc", becomes the header of every page.
+                if (data.BrCumbElem != null)
+                {
+                    pdfConverter.PdfDocumentOptions.ShowHeader = true;
+                    PdfHelper.AddHTMLHeader(pdfConverter, data.BrCumbElem.ToString());
+                }
+
+                Document document = pdfConverter.ConvertUrlToPdfDocumentObject(fileName);
+                HandleDocumentInformation(document);
+                return PdfHelper.CreateDataFromDocument(document);
+            }
+            finally
+            {
+                // The temporary HTML file is released only after rendering has finished with it.
+                if (holdedFile != null)
+                    holdedFile.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The page size is matched against a PdfPageSize field by name, as PDFConverter does; an
+        /// unknown name keeps Letter. The margins are those PDFConverter gives its pages.
+        /// </summary>
+        void HandleProperties(HtmlToPdfConverter pdfConverter)
+        {
+            PdfDocumentOptions options = pdfConverter.PdfDocumentOptions;
+            options.PdfPageSize = PdfPageSize.Letter;
+            string valStr = Properties["PageSize"].Value;
+            if (!String.IsNullOrEmpty(valStr))
+            {
+                FieldInfo fi = typeof(PdfPageSize).GetField(valStr);
+                if (fi != null)
+                {
+                    options.PdfPageSize = (PdfPageSize)fi.GetValue(null);
+                }
+            }
+
+            valStr = Properties["Orientation"].Value;
+            options.PdfPageOrientation = (valStr != null && valStr.ToUpper() == "LANDSCAPE") ? PdfPageOrientation.Landscape : PdfPageOrientation.Portrait;
+
+            // The same two settings that Factory.CreateNewDocumentPDF reads.
+            if (Properties["StandardSubset"].Value.ToLower() == "pdf/a" || Properties["ISO 19005-1 (PDF/A)"].Value.ToLower() == "true")
+            {
+                options.PdfStandardSubset = PdfStandardSubset.PdfA;
+            }
+
+            float mar = 14.400001f;
+            options.LeftMargin = 0;
+            options.RightMargin = mar;
+            options.TopMargin = mar;
+            options.BottomMargin = mar;
+        }
+
+        /// <summary>
+        /// Empty values leave the document information unchanged.
+        /// </summary>
+        void HandleDocumentInformation(Document document)
+        {
+            document.DocumentInformation.CreationDate = DateTime.Now;
+            if (!String.IsNullOrEmpty(Properties["Author"].Value))
+                document.DocumentInformation.Author = Properties["Author"].Value;
+            if (!String.IsNullOrEmpty(Properties["Subject"].Value))
+                document.DocumentInformation.Subject = Properties["Subject"].Value;
+            if (!String.IsNullOrEmpty(Properties["Title"].Value))
+                document.DocumentInformation.Title = Properties["Title"].Value;
+            if (!String.IsNullOrEmpty(Properties["Keywords"].Value))
+                document.DocumentInformation.Keywords = Properties["Keywords"].Value;
+        }
+
+        string GetTmpFileName(string format)
+        {
+            // A random file name inside a fresh temporary folder, with the given format as
+            // extension.
+            string path = Toys.TempFolder.CreateFolder();
+
+            return Path.Combine(path, Path.GetRandomFileName() + "." + format);
+        }
     }
 
+    /// <summary>
+    /// Converts a MIME HTML (.mht) file: the page inside it is what is laid out.
+    /// </summary>
     internal class Mht2Pdf : Html2Pdf
     {
+        protected override string Extension
+        {
+            get { return "mht"; }
+        }
     }
 }

@@ -16,8 +16,8 @@ namespace Zaltenor.SmartFormats.Converters
             {
                 var stringBuilder = new StringBuilder();
 
-                // OfType skips any page entry that is not a PdfPage instead of throwing on a cast.
-                foreach (var page in document.Pages.OfType<PdfPage>())
+                // Walked as pages: enumerated as the dictionary it also is, it would give none.
+                foreach (PdfPage page in document.Pages)
                 {
                     var content = ContentReader.ReadContent(page);
                     ExtractText(content, stringBuilder);
