@@ -99,5 +99,14 @@ namespace Zaltenor.Tests
             string file = Write(Agents.TempDir(), text);
             Assert.Null(Agents.Convert(file, "rtf", "html"));
         }
+
+        [Fact]
+        public void ChainThroughHtmlGivesTheText()
+        {
+            string rtf = Write(Agents.TempDir(), Head + @"\pard First line\par Second \b line\b0\par}");
+            string txt = FactoryTests.Text(Agents.Convert(rtf, "rtf", "html", "txt"));
+            Assert.Contains("First line", txt);
+            Assert.True(txt.IndexOf("Second line") > txt.IndexOf("First line"));
+        }
     }
 }
