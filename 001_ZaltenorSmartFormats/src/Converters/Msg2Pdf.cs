@@ -74,8 +74,8 @@ namespace Zaltenor.SmartFormats.Converters
             finally
             {
                 // Released even when conversion throws, so the COM object is not left held by the
-                // runtime.
-                if (mail != null)
+                // runtime. A mail that is not a COM object (the stand-in) has nothing to release.
+                if (mail != null && Marshal.IsComObject(mail))
                 {
                     Marshal.ReleaseComObject(mail);
                     mail = null;
