@@ -52,12 +52,12 @@ namespace Zaltenor.Toys
         {
             // Oldest lines are at the front, so trimming removes from index 0. Each line is also
             // appended to the log file when one is set.
-            if (_log.Count >= _log_max_len)
+            _log.Add(text);
+            if (_log.Count > _log_max_len)
             {
                 _log.RemoveRange(0, _log.Count - _log_max_len);
             }
             _last_line = text;
-            _log.Add(text);
             _WriteFile(text);
         }
 
