@@ -38,7 +38,7 @@ namespace Zaltenor.Toys
         /// <summary>
         /// Root directory for enumerating
         /// </summary>
-        internal string _rootFolder = Path.GetPathRoot( Environment.GetFolderPath(Environment.SpecialFolder.System));
+        internal string _rootFolder;
 
         /// <summary>
         /// Current enumerted directory
@@ -59,6 +59,7 @@ namespace Zaltenor.Toys
         /// </summary>
         public DirectoryEnumerator()
         {
+            _rootFolder = Path.GetPathRoot( Environment.GetFolderPath(Environment.SpecialFolder.System));
             _args = new DirectoryEnumerateEventArgs(this);
         }
 

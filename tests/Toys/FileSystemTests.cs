@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Specialized;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -69,17 +67,10 @@ namespace Zaltenor.Tests
             Assert.False(Directory.Exists(stale));
         }
 
-        // Under Mono the system folder is "", so the field initializer of the default root
-        // (Path.GetPathRoot of it) throws in every constructor: build the object without it.
         static DirectoryEnumerator Enumerator(string root)
         {
-            var en = (DirectoryEnumerator)FormatterServices.GetUninitializedObject(typeof(DirectoryEnumerator));
-            en._args = new DirectoryEnumerateEventArgs(en);
-            en._directories = new StringCollection();
-            en._files = new StringCollection();
-            en._continueIfExceptions = true;
+            var en = new DirectoryEnumerator(root);
             en.FoldersWithSubfolders = true;
-            en.RootFolder = root;
             return en;
         }
 
