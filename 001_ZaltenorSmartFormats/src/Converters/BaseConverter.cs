@@ -49,6 +49,31 @@ namespace Zaltenor.SmartFormats.Converters
         {
         }
 
+        /// <summary>
+        /// A random file name inside a fresh temporary folder, with the given format as extension.
+        /// </summary>
+        protected static string GetTmpFileName(string format)
+        {
+            string path = Zaltenor.Toys.TempFolder.CreateFolder();
+            return System.IO.Path.Combine(path, System.IO.Path.GetRandomFileName() + "." + format);
+        }
+
+        /// <summary>
+        /// The file that holds the data, for programs that open files only. Data held in memory is
+        /// saved to a temporary file with the given extension; held then holds that file, so
+        /// disposing it when the conversion ends deletes the file.
+        /// </summary>
+        protected static string SaveToFile(IConvData data, string format, out IConvData held)
+        {
+            held = null;
+            if ((data.Status & ConvDataState.File) != 0)
+                return data.FileName;
+            string fileName = GetTmpFileName(format);
+            data.Save(fileName);
+            held = ConvData.HoldFile(fileName);
+            return fileName;
+        }
+
         bool Overrides(params Type[] parameters)
         {
             return GetType().GetMethod("Convert", parameters).DeclaringType != typeof(BaseConverter);

@@ -15,18 +15,8 @@ namespace Zaltenor.SmartFormats.Converters
 
         public override IConvData Convert(IConvData data)
         {
-            string fileName = string.Empty;
-            IConvData holdedFile = null;
-            // The renderer reads a file, so memory-held data is saved to a temporary file that is
-            // held until conversion ends.
-            if ((data.Status & ConvDataState.File) == 0)
-            {
-                fileName = GetTmpFileName("html");
-                data.Save(fileName);
-                holdedFile = ConvData.HoldFile(fileName);
-            }
-            else
-                fileName = data.FileName;
+            IConvData holdedFile;
+            string fileName = SaveToFile(data, "html", out holdedFile);
 
             try
             {
@@ -44,15 +34,6 @@ namespace Zaltenor.SmartFormats.Converters
                 if (holdedFile != null)
                     holdedFile.Dispose();
             }
-        }
-
-        string GetTmpFileName(string format)
-        {
-            // A random file name inside a fresh temporary folder, with the given format as
-            // extension.
-            string path = Zaltenor.Toys.TempFolder.CreateFolder();
-
-            return Path.Combine(path, Path.GetRandomFileName() + "." + format);
         }
     }
 }

@@ -29,18 +29,8 @@ namespace Zaltenor.SmartFormats.Converters
 
         public override IConvData Convert(IConvData data)
         {
-            string fileName = string.Empty;
-            IConvData holdedFile = null;
-            // Memory-held data has no file to render, so it is saved to a temporary file that is held
-            // until conversion ends.
-            if ((data.Status & ConvDataState.File) == 0)
-            {
-                fileName = GetTmpFileName(Extension);
-                data.Save(fileName);
-                holdedFile = ConvData.HoldFile(fileName);
-            }
-            else
-                fileName = data.FileName;
+            IConvData holdedFile;
+            string fileName = SaveToFile(data, Extension, out holdedFile);
 
             try
             {
@@ -127,15 +117,6 @@ namespace Zaltenor.SmartFormats.Converters
                 document.DocumentInformation.Title = Properties["Title"].Value;
             if (!String.IsNullOrEmpty(Properties["Keywords"].Value))
                 document.DocumentInformation.Keywords = Properties["Keywords"].Value;
-        }
-
-        string GetTmpFileName(string format)
-        {
-            // A random file name inside a fresh temporary folder, with the given format as
-            // extension.
-            string path = Toys.TempFolder.CreateFolder();
-
-            return Path.Combine(path, Path.GetRandomFileName() + "." + format);
         }
     }
 

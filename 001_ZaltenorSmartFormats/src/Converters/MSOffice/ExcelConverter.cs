@@ -139,18 +139,8 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
         /// </summary>
         public override IConvData Convert(IConvData data)
         {
-            string fileName;
-            IConvData holdedFile = null;
-            if ((data.Status & ConvDataState.File) == 0)
-            {
-                fileName = GetTmpFileName(_format_from);
-                data.Save(fileName);
-                holdedFile = ConvData.HoldFile(fileName);
-            }
-            else
-            {
-                fileName = data.FileName;
-            }
+            IConvData holdedFile;
+            string fileName = SaveToFile(data, _format_from, out holdedFile);
 
             object missing = System.Type.Missing;
             Office.Workbook workBook = null;
@@ -184,12 +174,6 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
                     holdedFile.Dispose();
                 }
             }
-        }
-
-        string GetTmpFileName(string format)
-        {
-            string path = Zaltenor.Toys.TempFolder.CreateFolder();
-            return System.IO.Path.Combine(path, System.IO.Path.GetRandomFileName() + "." + format);
         }
 
         public void CloseDocument(Microsoft.Office.Interop.Excel.Workbook workBook)
