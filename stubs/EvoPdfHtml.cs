@@ -224,82 +224,13 @@ namespace EvoPdf
         }
     }
 
-    /// <summary>Reads the HTML part of a MIME HTML (.mht) file: multipart parts, base64 and quoted-printable, charset.</summary>
+    /// <summary>Reads the HTML part of a MIME HTML (.mht) file through MsgReader's MIME reader.</summary>
     internal static class MimeHtml
     {
-        static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
-
         internal static string Read(string path)
         {
-            string raw = Latin1.GetString(File.ReadAllBytes(path));
-            return Part(raw) ?? raw;
-        }
-
-        static string Part(string entity)
-        {
-            Match split = Regex.Match(entity, @"\r?\n\r?\n");
-            if (!split.Success)
-                return null;
-            string headers = Regex.Replace(entity.Substring(0, split.Index), @"\r?\n[ \t]+", " ");
-            string body = entity.Substring(split.Index + split.Length);
-            string type = Header(headers, "Content-Type") ?? "text/plain";
-            if (type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase))
-            {
-                string boundary = Param(type, "boundary");
-                if (boundary == null)
-                    return null;
-                foreach (string part in body.Split(new[] { "--" + boundary }, StringSplitOptions.None))
-                {
-                    string html = Part(part.TrimStart('\r', '\n'));
-                    if (html != null)
-                        return html;
-                }
-                return null;
-            }
-            if (!type.StartsWith("text/html", StringComparison.OrdinalIgnoreCase))
-                return null;
-            string transfer = (Header(headers, "Content-Transfer-Encoding") ?? "").Trim().ToLowerInvariant();
-            byte[] bytes = transfer == "base64" ? Convert.FromBase64String(Regex.Replace(body, @"[^A-Za-z0-9+/=]", ""))
-                : transfer == "quoted-printable" ? QuotedPrintable(body) : Latin1.GetBytes(body);
-            Encoding enc = Encoding.UTF8;
-            try
-            {
-                string charset = Param(type, "charset");
-                if (charset != null)
-                    enc = Encoding.GetEncoding(charset);
-            }
-            catch (ArgumentException)
-            { }
-            return enc.GetString(bytes);
-        }
-
-        static string Header(string headers, string name)
-        {
-            Match m = Regex.Match(headers, "^" + name + @":\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
-            return m.Success ? m.Groups[1].Value.Trim() : null;
-        }
-
-        static string Param(string value, string name)
-        {
-            Match m = Regex.Match(value, name + "\\s*=\\s*(\"([^\"]*)\"|[^;\\s]+)", RegexOptions.IgnoreCase);
-            return m.Success ? (m.Groups[2].Success ? m.Groups[2].Value : m.Groups[1].Value) : null;
-        }
-
-        static byte[] QuotedPrintable(string body)
-        {
-            body = Regex.Replace(body, @"=\r?\n", "");
-            MemoryStream ms = new MemoryStream();
-            for (int i = 0; i < body.Length; i++)
-            {
-                if (body[i] == '=' && i + 2 < body.Length && Uri.IsHexDigit(body[i + 1]) && Uri.IsHexDigit(body[i + 2]))
-                {
-                    ms.WriteByte(System.Convert.ToByte(body.Substring(i + 1, 2), 16));
-                    i += 2;
-                }
-                else
-                    ms.WriteByte((byte)body[i]);
-            }
-            return ms.ToArray();
+            MsgReader.Mime.MessagePart part = new MsgReader.Mime.Message(File.ReadAllBytes(path)).HtmlBody;
+            return part != null ? part.GetBodyAsText() : File.ReadAllText(path);
         }
     }
 }
