@@ -294,6 +294,9 @@ namespace Zaltenor.Toys
             // Callback hook - enumerating step
             if (null != EnumetareStep)
             {
+                // The recursion above left the last subfolder walked as the current one.
+                _currFolder = di.FullName;
+
                 // The same args object is passed at every step. Setting Cancel ends the whole walk
                 // through CancelException, which unwinds every recursion level.
                 EnumetareStep(this, _args);

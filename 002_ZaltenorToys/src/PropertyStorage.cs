@@ -266,7 +266,8 @@ namespace Zaltenor.Toys
 							if (!reader.ReadToDescendant("Entry"))
 								break;
 
-							while (XmlNodeType.Element == reader.NodeType)
+							// MoveToContent skips the whitespace an indenting writer puts between entries.
+							while (XmlNodeType.Element == reader.MoveToContent())
 							{
 								// Steps from Entry into its content so that Name is next.
 								reader.Read();

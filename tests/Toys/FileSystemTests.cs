@@ -89,6 +89,22 @@ namespace Zaltenor.Tests
         }
 
         [Fact]
+        public void DirectoryEnumeratorStepNamesFolderStepped()
+        {
+            using (var dir = new TempDir())
+            {
+                dir.File(Path.Combine("a", "deep", "x.txt"));
+                var en = Enumerator(dir.Path);
+                var steps = new System.Collections.Generic.List<string>();
+                en.EnumetareStep += (s, e) => steps.Add(en.CurrentFolder.Substring(dir.Path.Length));
+                en.Enumerate();
+                Assert.Equal(new[] { P("a", "deep"), P("a"), "" }, steps);
+            }
+        }
+
+        static string P(params string[] parts) => Path.DirectorySeparatorChar + Path.Combine(parts);
+
+        [Fact]
         public void DirectoryEnumeratorCancelFromStep()
         {
             using (var dir = new TempDir())

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml;
 using System.Xml.Serialization;
 using Xunit;
 using Zaltenor.Toys;
@@ -35,6 +36,20 @@ namespace Zaltenor.Tests
             var sw = new StringWriter();
             ser.Serialize(sw, Sample());
             AssertSample((PropertyStorage)ser.Deserialize(new StringReader(sw.ToString())));
+        }
+
+        public class Settings
+        {
+            public PropertyStorage Storage = Sample();
+        }
+
+        [Fact]
+        public void StorageReadFromIndentedXml()
+        {
+            var ser = new XmlSerializer(typeof(Settings));
+            var sw = new StringWriter();
+            ser.Serialize(XmlWriter.Create(sw, new XmlWriterSettings { Indent = true }), new Settings());
+            AssertSample(((Settings)ser.Deserialize(XmlReader.Create(new StringReader(sw.ToString())))).Storage);
         }
 
         [Fact]
