@@ -30,23 +30,19 @@ namespace Zaltenor.SmartFormats.Converters
                 {
                     // The first call, with a null buffer, only reports the size that the second
                     // call needs.
-                    UInt32 nSize = Win32NativeMethods.GetMetaFileBitsEx(enhmetaHandle, 0, null);
+                    // GDI+ holds the loaded metafile as an enhanced one, so its handle gives the EMF bytes.
+                    UInt32 nSize = Win32NativeMethods.GetEnhMetaFileBits(enhmetaHandle, 0, null);
                     byte[] buffer = new byte[nSize];
                     
-                    UInt32 retVal = Win32NativeMethods.GetMetaFileBitsEx(enhmetaHandle, nSize, buffer);
+                    UInt32 retVal = Win32NativeMethods.GetEnhMetaFileBits(enhmetaHandle, nSize, buffer);
 
                     // Zero means the copy failed, so cdata stays null.
                     if ( retVal > 0 )
                     {
-                        IntPtr wmfMeta = Win32NativeMethods.SetWinMetaFileBits(nSize, buffer, IntPtr.Zero, IntPtr.Zero);
-
-                        if ( wmfMeta != IntPtr.Zero )
-                        {
-                            MemoryStream m = new MemoryStream(buffer);
-                            // save the binary data
-                            m.Write(buffer, 0, (int)nSize);
-                            cdata = ConvData.CreateFromStream(m);
-                        }
+                        MemoryStream m = new MemoryStream(buffer);
+                        // save the binary data
+                        m.Write(buffer, 0, (int)nSize);
+                        cdata = ConvData.CreateFromStream(m);
                     }
                 }
                 finally
