@@ -228,7 +228,7 @@ namespace Zaltenor.SmartFormats
         {
             PropertyStorage ps = new PropertyStorage();
             foreach (KeyValuePair<string, string> kvp in dic_properties)
-                ps.Add(kvp.Key, new Property(kvp.Value));
+                ps.Add(kvp.Key, new Property(kvp.Value) { Dirty = true });
             return this.Convert(pathin, pathout, ps);
         }
         /// <summary>
@@ -438,7 +438,7 @@ namespace Zaltenor.SmartFormats
         {
             chain.Add(from);
             List<string> available = new List<string>(this.EnumerateConvertersFrom(from));
-            if (available.Contains(to))
+            if (available.Exists(s => String.Compare(s, to, true) == 0))
             {
                 chain.Add(to);
                 return true;
@@ -602,7 +602,7 @@ namespace Zaltenor.SmartFormats
             if (type.ToLower() == "txt")
                 return new MergerTxt();
             if (type.ToLower() == "pdf")
-                return new MergerPdf();
+                return new MergerPdf(Zaltenor.Toys.TempFolder.CreateFolder());
             if (type.ToLower() == "png")
                 return new MergerBitmap(System.Drawing.Imaging.ImageFormat.Png);
             if (type.ToLower() == "jpg")

@@ -92,6 +92,7 @@ namespace Zaltenor.SmartFormats
 		
 		public virtual void Save(System.IO.Stream to)
 		{
+            DrawIndexedImageInto32bpp();
             // A quality outside 0..100 skips the encoder parameter, and the image is saved with
             // default JPEG settings.
             if (ImageFormat == ImageFormat.Jpeg && (JpegQuality>=0 && JpegQuality<=100))
@@ -129,6 +130,7 @@ namespace Zaltenor.SmartFormats
 		
 		public virtual void Save(string to)
 		{
+            DrawIndexedImageInto32bpp();
             if (ImageFormat == ImageFormat.Jpeg && (JpegQuality >= 0 && JpegQuality <= 100))
             {
                 EncoderParameter JpegQualityEP = new EncoderParameter(Encoder.Quality, (long)JpegQuality);
@@ -169,6 +171,21 @@ namespace Zaltenor.SmartFormats
             }
 		}
 		
+        /// <summary>
+        /// libgdiplus saves an indexed-colour image only as GIF or PNG: for any other target the
+        /// image is first drawn into a 32-bit bitmap.
+        /// </summary>
+        private void DrawIndexedImageInto32bpp()
+        {
+            if ((Image.PixelFormat & PixelFormat.Indexed) == 0 || ImageFormat.Equals(ImageFormat.Gif) || ImageFormat.Equals(ImageFormat.Png))
+                return;
+            Bitmap bmp = new Bitmap(Image.Width, Image.Height, PixelFormat.Format32bppArgb);
+            using (Graphics gr = Graphics.FromImage(bmp))
+                gr.DrawImage(Image, 0, 0, Image.Width, Image.Height);
+            Image.Dispose();
+            Image = bmp;
+        }
+
         /// <summary>
         /// Sizes are truncated: a scale of 0.5 on an 801x600 image gives 400x300. A scale that
         /// yields zero width or height makes the Bitmap constructor throw.

@@ -88,15 +88,14 @@ namespace Zaltenor.Tests
         }
 
         [Fact]
-        public void GzipAndGunzipRoundTrip()
+        public void GzipAndGunzipRoundTripFromFiles()
         {
             string emf = Emf(10, 10);
             byte[] original = File.ReadAllBytes(emf);
-            Factory f = new Factory();
-            IConvData emz = Agents.Create(f, "emf", "emz").Convert(ConvData.CreateFromStream(new MemoryStream(original)));
+            IConvData emz = Agents.Convert(emf, "emf", "emz");
+            emz.Save(emf + ".emz");
             Assert.Equal(0x1f, emz.Stream.ReadByte());
-            emz.Stream.Position = 0;
-            IConvData back = Agents.Create(f, "emz", "emf").Convert(emz);
+            IConvData back = Agents.Convert(emf + ".emz", "emz", "emf");
             Assert.Equal(original, ((MemoryStream)back.Stream).ToArray());
         }
 
@@ -128,6 +127,18 @@ namespace Zaltenor.Tests
                 sizes[i] = c.Convert(ConvData.CreateFromFile(Picture(ImageFormat.Png, 100, 100, "png", true))).Stream.Length;
             }
             Assert.True(sizes[0] < sizes[1]);
+        }
+
+        [Fact]
+        public void GifToEveryRasterKeepsItsColours()
+        {
+            string gif = Picture(ImageFormat.Gif, 20, 10, "gif");
+            foreach (string to in new[] { "bmp", "tif", "jpg", "png" })
+                using (Bitmap img = (Bitmap)Picture(Agents.Convert(gif, "gif", to)))
+                {
+                    Color c = img.GetPixel(5, 5);
+                    Assert.True(c.R > 240 && c.G < 16 && c.B < 16, to + ": " + c);
+                }
         }
 
         [Fact]
@@ -187,8 +198,7 @@ namespace Zaltenor.Tests
                 doc.Save(pdf);
             }
             string txt = Text(Agents.Convert(pdf, "pdf", "txt"));
-            Assert.Contains("Hello PDF", txt);
-            Assert.True(txt.IndexOf("Second page") > txt.IndexOf("Hello PDF"));
+            Assert.Equal("Hello PDF\r\nSecond page\r\n", txt);
         }
 
         [Fact]
@@ -212,6 +222,14 @@ namespace Zaltenor.Tests
             Assert.Contains(new List<string> { "ico", "tif", "pdf" }, chains);
             Assert.Equal(new[] { "ico", "png", "pdf" }, best);
             Assert.Equal(0, min);
+        }
+
+        [Fact]
+        public void ChainSearchIgnoresTheCaseOfTheTarget()
+        {
+            object[] args = { new List<List<string>>(), new List<string>(), "gif", "PDF" };
+            typeof(Factory).GetMethod("HandleChain", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new Factory(), args);
+            Assert.Contains(new List<string> { "gif", "png", "PDF" }, (List<List<string>>)args[0]);
         }
 
         [Fact]

@@ -132,6 +132,22 @@ namespace Zaltenor.Tests
         }
 
         [Fact]
+        public void CustomPageSize_TxtAndHtmlToPdf_NonPositiveKeepsLetter()
+        {
+            Factory factory = new Factory();
+            foreach (string[] run in new[] { new[] { "txt", "300.5", "400.5" }, new[] { "html", "300.5", "400.5" }, new[] { "txt", "300", "-1", "612", "792" } })
+            {
+                IConverter conv = Agents.Create(factory, run[0], "pdf");
+                conv.Properties.SetPropertyValue("PageSize", "Custom");
+                conv.Properties.SetPropertyValue("CustomPageWidth", run[1]);
+                conv.Properties.SetPropertyValue("CustomPageHeight", run[2]);
+                PdfSharp.Pdf.PdfDocument pdf = Read(conv.Convert(ConvData.CreateFromFile(Write("a." + run[0], "x"))));
+                Assert.Equal(double.Parse(run[run.Length - 2], System.Globalization.CultureInfo.InvariantCulture), pdf.Pages[0].Width.Point, 1);
+                Assert.Equal(double.Parse(run[run.Length - 1], System.Globalization.CultureInfo.InvariantCulture), pdf.Pages[0].Height.Point, 1);
+            }
+        }
+
+        [Fact]
         public void Breadcrumb_IsTheHeaderOfEveryPage()
         {
             IConvData data = ConvData.CreateFromFile(Write("b.txt", Lines(120)));
@@ -183,6 +199,16 @@ namespace Zaltenor.Tests
             string headed = PdfHelper.AddHtmlHeaderToExcelDoc(saved, "Sheet1.xls");
             Assert.Equal(read.PageCount, PdfReader.Open(headed, PdfDocumentOpenMode.Import).PageCount);
             Assert.Equal(read.PageCount, Regex.Matches(PdfTextExtractor.GetText(headed), "Sheet1\\.xls ").Count);
+        }
+
+        [Fact]
+        public void MergerPdfFromFactory_SavesTheInputsToItsFolder_ThenStopsAtTheAbsentEngine()
+        {
+            MergerPdf merger = (MergerPdf)new Factory().GetMerger("pdf");
+            byte[] pdf = File.ReadAllBytes(Write("a.pdf", "%PDF-1.4"));
+            System.Func<IConvData> data = () => ConvData.CreateFromStream(new MemoryStream(pdf));
+            Assert.Throws<System.NullReferenceException>(() => merger.Merge(data(), data()));
+            Assert.Equal(2, Directory.GetFiles(merger.TmpFolder, "*.pdf").Length);
         }
 
         [Fact]

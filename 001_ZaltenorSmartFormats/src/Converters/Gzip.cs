@@ -13,7 +13,7 @@ namespace Zaltenor.SmartFormats.Converters
         /// </summary>
         public override IConvData Convert(IConvData data)
         {
-            Stream input = data.Stream;
+            Stream input = (data.Status & ConvDataState.Stream) != 0 ? data.Stream : new MemoryStream(File.ReadAllBytes(data.FileName));
 
             MemoryStream output = new MemoryStream();
             // leaveOpen is true so that Close can write the gzip trailer without closing output.
@@ -34,7 +34,7 @@ namespace Zaltenor.SmartFormats.Converters
     {
         public override IConvData Convert(IConvData data)
         {
-            Stream input = data.Stream;
+            Stream input = (data.Status & ConvDataState.Stream) != 0 ? data.Stream : new MemoryStream(File.ReadAllBytes(data.FileName));
 
             MemoryStream output = new MemoryStream();
             // Decompresses from the input's current position to its end.

@@ -70,8 +70,8 @@ namespace Zaltenor.SmartFormats.Converters
         }
 
         /// <summary>
-        /// The page size is matched against a PdfPageSize field by name, as PDFConverter does; an
-        /// unknown name keeps Letter. The margins are those PDFConverter gives its pages.
+        /// The page size is matched against a PdfPageSize field by name, or is Custom, as PDFConverter
+        /// does; an unknown name keeps Letter. The margins are those PDFConverter gives its pages.
         /// </summary>
         void HandleProperties(HtmlToPdfConverter pdfConverter)
         {
@@ -86,6 +86,7 @@ namespace Zaltenor.SmartFormats.Converters
                     options.PdfPageSize = (PdfPageSize)fi.GetValue(null);
                 }
             }
+            options.PdfPageSize = PDFConverter.CustomPageSize(Properties, options.PdfPageSize);
 
             valStr = Properties["Orientation"].Value;
             options.PdfPageOrientation = (valStr != null && valStr.ToUpper() == "LANDSCAPE") ? PdfPageOrientation.Landscape : PdfPageOrientation.Portrait;

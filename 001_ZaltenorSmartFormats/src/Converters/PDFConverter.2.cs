@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Globalization;
 
 namespace Zaltenor.SmartFormats.Converters
 {
@@ -92,6 +93,21 @@ namespace Zaltenor.SmartFormats.Converters
             //PDF / A
             properties.Add("ISO 19005-1 (PDF/A)", new Property(false, "ISO 19005-1 compliant (PDF/A)"));
         }
+        /// <summary>
+        /// PageSize "Custom" takes CustomPageWidth and CustomPageHeight, in points; a missing or
+        /// non-positive value keeps the given size.
+        /// </summary>
+        static internal PdfPageSize CustomPageSize(PropertyStorage properties, PdfPageSize pageSize)
+        {
+            float width, height;
+            if (String.Compare(properties["PageSize"].Value, "Custom", true) == 0
+                && float.TryParse(properties["CustomPageWidth"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out width) && width > 0
+                && float.TryParse(properties["CustomPageHeight"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out height) && height > 0)
+            {
+                return new PdfPageSize(width, height);
+            }
+            return pageSize;
+        }
         protected void HandleProperties(ref Document document)
         {
             HandleProperties(Properties, ref document);
@@ -117,6 +133,7 @@ namespace Zaltenor.SmartFormats.Converters
                 catch (ArgumentException)
                 { }
             }
+            pageSize = CustomPageSize(properties, pageSize);
 
             valStr = properties["Orientation"].Value;
             if (!String.IsNullOrEmpty(valStr))

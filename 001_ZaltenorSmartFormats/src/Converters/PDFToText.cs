@@ -28,10 +28,8 @@ namespace Zaltenor.SmartFormats.Converters
                 foreach (PdfPage page in document.Pages)
                 {
                     var lines = page.ExtractText();
-                    // Text fragments within a page are joined by CRLF, but nothing is inserted
-                    // between pages, so the last line of one page runs into the first line of the
-                    // next.
-                    sb.Append(string.Join("\r\n", lines));
+                    // Text fragments within a page are joined by CRLF, and each page ends with one.
+                    sb.Append(string.Join("\r\n", lines)).Append("\r\n");
                 }
             }
             return ConvData.CreateFromString(sb.ToString());

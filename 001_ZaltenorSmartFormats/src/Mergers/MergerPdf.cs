@@ -187,8 +187,8 @@ namespace Zaltenor.SmartFormats.Mergers
 		}
 
 		/// <summary>
-		/// Creates the temporary folder if it does not exist; the parameterless constructor leaves
-		/// TmpFolder null, and Path.Combine would then throw.
+		/// Creates the temporary folder if it does not exist; Factory.GetMerger hands it a new one.
+		/// The parameterless constructor leaves TmpFolder to be set before Merge.
 		/// </summary>
 		public MergerPdf(string tmpFolder)
 		{
