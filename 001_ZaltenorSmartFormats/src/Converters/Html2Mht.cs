@@ -34,7 +34,13 @@ namespace Zaltenor.SmartFormats.Converters
           holdedFile = Zaltenor.SmartFormats.ConvData.HoldFile(fileName);
         }
         else
-          fileName = data.FileName;
+        {
+          // The html is rewritten below, so a copy beside the caller's file is used: the caller's
+          // file stays as it was, and its relative links still resolve.
+          fileName = Path.Combine(Path.GetDirectoryName(data.FileName), Path.GetRandomFileName() + ".html");
+          data.Save(fileName);
+          holdedFile = Zaltenor.SmartFormats.ConvData.HoldFile(fileName);
+        }
       }
       catch (Exception e)
       {
@@ -83,10 +89,11 @@ namespace Zaltenor.SmartFormats.Converters
         // The file is rewritten in the detected encoding, because CDO reads it back through the
         // file URL built next.
         File.Delete(fileName);  // since old file might have been encoded with different encoding
-        StreamWriter sw = new StreamWriter(fileName, false, encoding);
-        sw.Write(html);
-        sw.Flush();
-        sw.Close();
+        using (StreamWriter sw = new StreamWriter(fileName, false, encoding))
+        {
+          sw.Write(html);
+          sw.Flush();
+        }
 
         url = "file://" + fileName.Replace(@"\", "/");
       }
@@ -117,10 +124,11 @@ namespace Zaltenor.SmartFormats.Converters
             {
                 File.Delete(fileName);  // since old file might have been encoded with different encoding
             }
-            StreamWriter sw = new StreamWriter(fileName, false, encoding);
-            sw.Write(html);
-            sw.Flush();
-            sw.Close();
+            using (StreamWriter sw = new StreamWriter(fileName, false, encoding))
+            {
+                sw.Write(html);
+                sw.Flush();
+            }
             
             if (!CreateMHTMLBody(data, maxExportTime, msg, url, CdoMHTMLFlags.cdoSuppressNone, string.Empty, string.Empty))
                 return null;
@@ -163,7 +171,10 @@ namespace Zaltenor.SmartFormats.Converters
         {
             // The flags, userName and password parameters are not passed on; fixed values are
             // used.
-            Thread t = new Thread(() => { message.CreateMHTMLBody(url, CdoMHTMLFlags.cdoSuppressNone, string.Empty, string.Empty); });
+            // An error on the worker thread is kept and thrown again here, so the caller's fallback
+            // runs instead of the process ending.
+            Exception error = null;
+            Thread t = new Thread(() => { try { message.CreateMHTMLBody(url, CdoMHTMLFlags.cdoSuppressNone, string.Empty, string.Empty); } catch (Exception ex) { error = ex; } });
             t.Start();
             TimeSpan ts = maxExportTime - DateTime.Now;
             // With 100 ms or less remaining, the thread is aborted without waiting.
@@ -172,6 +183,8 @@ namespace Zaltenor.SmartFormats.Converters
                 t.Abort();
                 throw new TimeoutException("HTML to MHT timeout");
             }
+            if (error != null)
+                throw new Exception("CreateMHTMLBody", error);
         }
         catch (TimeoutException e)
         {

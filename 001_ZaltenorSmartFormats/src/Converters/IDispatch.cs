@@ -15,7 +15,7 @@ namespace Zaltenor.SmartFormats.Converters
         /// check it for failure.
         /// </summary>
         [PreserveSig]
-        int GetTypeInfoCount();
+        int GetTypeInfoCount(out int Count);
         System.Runtime.InteropServices.ComTypes.ITypeInfo GetTypeInfo([MarshalAs(UnmanagedType.U4)] int iTInfo, [MarshalAs(UnmanagedType.U4)] int lcid);
         [PreserveSig]
         int GetIDsOfNames(

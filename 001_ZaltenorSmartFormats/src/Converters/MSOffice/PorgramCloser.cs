@@ -17,12 +17,11 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
             {
                 int lpdwProcessId = 0;
                 int hWnd = 0;
-                // The window handle is read after Quit; a zero handle returns before
-                // ReleaseComObject, leaving the COM reference and the caller's variable in place.
-                program.Quit();
+                // The window handle is read before Quit, while the application still answers; the
+                // COM reference is released and the caller's variable cleared before a zero handle
+                // returns.
                 hWnd = program.Hwnd;
-                if (hWnd == 0)
-                    return;
+                program.Quit();
 
                 if (program != null)
                 {
@@ -31,6 +30,8 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
                     // object.
                     program = null;
                 }
+                if (hWnd == 0)
+                    return;
 
                 // The process id comes from the window handle because the COM object does not
                 // expose it.
