@@ -98,6 +98,8 @@ namespace Zaltenor.SmartFormats
             {
                 _doc.Save(pathToFile);
                 _doc.Close();
+                // The closed document is let go, so it is not read or saved again.
+                _doc = null;
             }
         }
         #endregion

@@ -46,6 +46,12 @@ namespace Zaltenor.SmartFormats.Converters
             {
 
             }
+            catch
+            {
+                // Any other exception closes the document before it propagates.
+                document.Close();
+                throw;
+            }
 
             if (success)
             {

@@ -42,7 +42,7 @@ namespace Zaltenor.SmartFormats.Converters
             }
             else
             {
-                stream = new FileStream(data.FileName, FileMode.OpenOrCreate);
+                stream = new FileStream(data.FileName, FileMode.Open, FileAccess.Read);
             }
             return stream;
         }
@@ -390,6 +390,7 @@ namespace Zaltenor.SmartFormats.Converters
             Redemption.RDOMail mail)
         {
             IConvData ret;
+            IConverter conv = null;
             Factory f = new Factory(false);
             string extention = Path.GetExtension(attachment.FileName);
             if (!String.IsNullOrEmpty(extention))
@@ -414,7 +415,7 @@ namespace Zaltenor.SmartFormats.Converters
                 else
                 {
                     
-                    var conv = f.GetConverter(extention, "pdf");
+                    conv = f.GetConverter(extention, "pdf");
                     if (conv == null) // if conversion from source format to pdf is missing, get converter to emf for further conversion to pdf
                     {
                         conv = f.GetConverter(extention, "emf");
@@ -427,8 +428,9 @@ namespace Zaltenor.SmartFormats.Converters
                         conv.SaveAttachments = saveAttachments;
                         conv.PdfFileName = pdfFileName;
                         conv.IncludeAttachments = includeAttachments;
-                        var tmp = (ConvData)conv.Convert(attachment);
-                        newPDF = f.GetConverter("emf", "pdf").Convert(tmp);
+                        using (var tmp = (ConvData)conv.Convert(attachment))
+                        using (var emfConv = f.GetConverter("emf", "pdf"))
+                            newPDF = emfConv.Convert(tmp);
                     }
                     else
                     {
@@ -470,6 +472,12 @@ namespace Zaltenor.SmartFormats.Converters
             catch (Exception e)
             {
                 ret = null;
+            }
+            finally
+            {
+                // The converter is released also when it gave null or a step threw.
+                if (conv != null)
+                    conv.Dispose();
             }
             
             return ret;

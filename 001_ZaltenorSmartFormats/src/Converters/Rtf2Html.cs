@@ -94,6 +94,8 @@ namespace Zaltenor.SmartFormats.Converters
         /// </summary>
         private void EnsureDestinationDirectory(IConvData data)
         {
+            // Each conversion starts with images on, whatever the last one decided.
+            include_images = true;
             try
             {
                 out_path = Properties.GetPropertyValue("ImagesOutPath");

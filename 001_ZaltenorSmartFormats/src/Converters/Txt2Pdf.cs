@@ -32,8 +32,8 @@ namespace Zaltenor.SmartFormats.Converters
             }
 
             using (sr)
+            using (Font font = new Font(FontFamily.GenericMonospace, 10, GraphicsUnit.Point))
             {
-                Font font = new Font(FontFamily.GenericMonospace, 10, GraphicsUnit.Point);
                 // Call AddFont method to get the embedded font
                 PdfFont pdfFont = document.AddFont(font);
                 float floatInBench = 10;

@@ -49,8 +49,9 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
                         );
                 }
 
-                // If "Letter" is not found in the list, the first entry becomes the default.
-                int pageSizeDefident = pageSizes.IndexOf("Letter");
+                // The names are upper-cased, so Letter is looked up as "LETTER". If it is not found
+                // in the list, the first entry becomes the default.
+                int pageSizeDefident = pageSizes.IndexOf("LETTER");
                 if (pageSizeDefident == -1)
                 {
                     pageSizeDefident = 0;
