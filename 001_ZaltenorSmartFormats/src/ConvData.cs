@@ -182,9 +182,8 @@ namespace Zaltenor.SmartFormats
 
         private void Dump(String path)
         {
-            // The file is pre-sized to the stream length. Copying stops at the first read shorter
-            // than the 64 KB buffer.
-            using (var fs = File.Create(path, (int)_stream.Length))
+            // Copying goes on until a read returns no bytes.
+            using (var fs = File.Create(path))
             {
                 const int BufferSize = 64 * 1024;
                 int bytes_read = 0;
@@ -193,7 +192,7 @@ namespace Zaltenor.SmartFormats
                 {
                      bytes_read = _stream.Read(buffer, 0, BufferSize);
                      fs.Write(buffer, 0, bytes_read);
-                }while (bytes_read == BufferSize);
+                }while (bytes_read > 0);
             }
             _stream.Position = 0;
         }
@@ -213,7 +212,7 @@ namespace Zaltenor.SmartFormats
                 {
                     bytes_read = fs.Read(buffer, 0, BufferSize);
                     ms.Write(buffer, 0, bytes_read);
-                } while (bytes_read == BufferSize);
+                } while (bytes_read > 0);
 
                 ms.Position = 0;
                 fs.Close();

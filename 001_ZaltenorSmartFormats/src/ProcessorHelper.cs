@@ -131,6 +131,15 @@ namespace Zaltenor.SmartFormats
 		public virtual void Save(string to)
 		{
             DrawIndexedImageInto32bpp();
+            // Creates the target folder first, so that Save does not fail on a missing
+            // directory.
+            System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(to));
+
+            if (!dir.Exists)
+            {
+                dir.Create();
+            }
+
             if (ImageFormat == ImageFormat.Jpeg && (JpegQuality >= 0 && JpegQuality <= 100))
             {
                 EncoderParameter JpegQualityEP = new EncoderParameter(Encoder.Quality, (long)JpegQuality);
@@ -158,15 +167,6 @@ namespace Zaltenor.SmartFormats
             }
             else
             {
-                // Creates the target folder first, so that Save does not fail on a missing
-                // directory.
-                System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(to));
-
-                if (!dir.Exists)
-                {
-                    dir.Create();
-                }
-
                 Image.Save(to, ImageFormat);
             }
 		}
@@ -205,6 +205,7 @@ namespace Zaltenor.SmartFormats
             gr.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             gr.DrawImage(Image, 0, 0, destWidth, destHeight);
             gr.Dispose();
+            Image.Dispose();
             Image = npbp;
 		}
         #endregion
@@ -283,6 +284,7 @@ namespace Zaltenor.SmartFormats
             uint metafileBitsPosition = Win32NativeMethods.GetEnhMetaFileBits(hMetafile, 0, null);
             byte[] metafileBitsBuffer = new byte[metafileBitsPosition];
             Win32NativeMethods.GetEnhMetaFileBits(hMetafile, metafileBitsPosition, metafileBitsBuffer);
+            Win32NativeMethods.DeleteEnhMetaFile(hMetafile);
             System.IO.FileStream output = new System.IO.FileStream(pathToSave, System.IO.FileMode.Create);
             output.Write(metafileBitsBuffer, 0, (int)metafileBitsPosition);
             output.Flush();

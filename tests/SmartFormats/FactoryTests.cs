@@ -73,6 +73,18 @@ namespace Zaltenor.Tests
             return file;
         }
 
+        /// <summary>
+        /// A stream that, like a network stream, returns at most 7 bytes per read.
+        /// </summary>
+        internal class ShortReads : MemoryStream
+        {
+            internal ShortReads(byte[] bytes) : base(bytes) { }
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 7));
+            }
+        }
+
         [Fact]
         public void TxtToHtmlEscapesAndKeepsLeadingSpacesAndEmptyLines()
         {
@@ -97,6 +109,10 @@ namespace Zaltenor.Tests
             Assert.Equal(0x1f, emz.Stream.ReadByte());
             IConvData back = Agents.Convert(emf + ".emz", "emz", "emf");
             Assert.Equal(original, ((MemoryStream)back.Stream).ToArray());
+
+            IConvData shortEmz = Agents.Create(new Factory(), "emf", "emz").Convert(ConvData.CreateFromStream(new ShortReads(original)));
+            back = Agents.Create(new Factory(), "emz", "emf").Convert(shortEmz);
+            Assert.Equal(original, ((MemoryStream)back.Stream).ToArray());
         }
 
         [Fact]
@@ -113,6 +129,13 @@ namespace Zaltenor.Tests
                 Assert.Equal(new Size(40, 20), img.Size);
                 Assert.Equal(ImageFormat.Bmp, img.RawFormat);
             }
+
+            c = Agents.Create(f, "png", "jpg");
+            c.Properties.SetPropertyValue("LockAspectRatio", "true");
+            c.Properties.SetPropertyValue("Width", "160");
+            c.TempFolder = Path.Combine(Agents.TempDir(), "new");
+            using (Image img = Picture(c.Convert(ConvData.CreateFromFile(png))))
+                Assert.Equal(new Size(160, 120), img.Size);
 
             c = Agents.Create(f, "png", "gif");
             c.Properties.SetPropertyValue("Scale", "50");
@@ -269,6 +292,21 @@ namespace Zaltenor.Tests
             Assert.Contains("not valid", Factory.DefaultProperties("html")["Scale"].Description);
         }
     
+        [Fact]
+        public void ConvDataSaveWritesShortReadAndEmptyStreams()
+        {
+            byte[] bytes = new byte[100000];
+            for (int i = 0; i < bytes.Length; i++)
+                bytes[i] = (byte)(i % 251);
+            string file = Path.Combine(Agents.TempDir(), "out.bin");
+            using (IConvData data = ConvData.CreateFromStream(new ShortReads(bytes)))
+                data.Save(file);
+            Assert.Equal(bytes, File.ReadAllBytes(file));
+            using (IConvData data = ConvData.CreateFromStream(new MemoryStream()))
+                data.Save(file);
+            Assert.Empty(File.ReadAllBytes(file));
+        }
+
         [Fact]
         public void MergerTxtPutsTheSecondTextAfterTheFirstWithoutBlankLines()
         {

@@ -8,8 +8,7 @@ namespace Zaltenor.SmartFormats.Converters
     class Gzip : BaseConverter
     {
         /// <summary>
-        /// Reads the whole input from its current position into one buffer, so Length must be
-        /// supported and fit in an int.
+        /// Compresses the input from its current position to its end.
         /// </summary>
         public override IConvData Convert(IConvData data)
         {
@@ -19,10 +18,7 @@ namespace Zaltenor.SmartFormats.Converters
             // leaveOpen is true so that Close can write the gzip trailer without closing output.
             // Close must come before returning.
             GZipStream gZipStream = new GZipStream(output, CompressionMode.Compress, true);
-            byte[] bytes = new byte[input.Length];
-
-            input.Read(bytes, 0, (int)input.Length);
-            gZipStream.Write(bytes, 0, (int)input.Length);
+            input.CopyTo(gZipStream);
             gZipStream.Close();
 
             return ConvData.CreateFromStream(output);
@@ -38,8 +34,8 @@ namespace Zaltenor.SmartFormats.Converters
 
             MemoryStream output = new MemoryStream();
             // Decompresses from the input's current position to its end.
-            GZipStream gZipStream = new GZipStream(input, CompressionMode.Decompress);
-            gZipStream.CopyTo(output);
+            using (GZipStream gZipStream = new GZipStream(input, CompressionMode.Decompress, true))
+                gZipStream.CopyTo(output);
 
             return ConvData.CreateFromStream(output);
         }

@@ -168,8 +168,8 @@ namespace Zaltenor.SmartFormats.Converters
                 {
                     // Each side's ratio is target over current, and the smaller one wins. An
                     // 800x600 image with Height 300 and Width 600 gives min(0.5, 0.75) = 0.5, so
-                    // the result is 400x300.
-                    val_def = 1;
+                    // the result is 400x300. A side that is not given does not count.
+                    val_def = float.MaxValue;
                     val_int = 0;
                     if (int.TryParse(Properties["Height"].Value, out val_int))
                     {
@@ -182,7 +182,7 @@ namespace Zaltenor.SmartFormats.Converters
                         val_def = Math.Min(val_def, val10);
                     }
 
-                    if (val_def != 1)
+                    if (val_def != 1 && val_def != float.MaxValue)
                     {
                         this.ImageProcessor.Resize(val_def);
                     }
