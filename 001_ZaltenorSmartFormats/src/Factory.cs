@@ -265,7 +265,6 @@ namespace Zaltenor.SmartFormats
             IConverter cnv = this.GetConverter(from, to);
             if (cnv != null)
             {
-                try
                 {
                     MemoryStream istr = new MemoryStream();
                     IConvData iTemp;
@@ -276,6 +275,7 @@ namespace Zaltenor.SmartFormats
                         iTemp = ConvData.CreateFromStream(istr);
                         iTemp = cnv.Convert(iTemp);
                     }
+                    using (iTemp)
                     {
                         StreamReader sr = null;
                     
@@ -290,7 +290,6 @@ namespace Zaltenor.SmartFormats
                         }
                     }
                 }
-                catch { }
             }
             return res;
         }
@@ -460,6 +459,7 @@ namespace Zaltenor.SmartFormats
         int CalcChainWeight(List<string> chain)
         {
             int w = 0;
+            lock (weight_cache)
             for (int i = 0; i < chain.Count - 1; i++)
             {
                 string key = chain[i] + "%" + chain[i + 1];
