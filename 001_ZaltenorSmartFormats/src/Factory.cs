@@ -258,13 +258,14 @@ namespace Zaltenor.SmartFormats
         /// <param name="src">converted string</param>
         /// <param name="from">original format</param>
         /// <param name="to">destination format</param>
-        /// <returns></returns>
+        /// <returns>the converted string; null when the conversion failed</returns>
         public string ConvertString(string src, string from, string to)
         {
             string res = string.Empty;
             IConverter cnv = this.GetConverter(from, to);
             if (cnv != null)
             {
+                try
                 {
                     MemoryStream istr = new MemoryStream();
                     IConvData iTemp;
@@ -289,6 +290,11 @@ namespace Zaltenor.SmartFormats
                             res = sr.ReadToEnd();
                         }
                     }
+                }
+                catch
+                {
+                    // A failed conversion gives null, so it is not taken for an empty result.
+                    res = null;
                 }
             }
             return res;
