@@ -89,6 +89,23 @@ namespace Zaltenor.Tests
         }
 
         [Fact]
+        public void BareTagRuleKeepsTheClassesElementsHave()
+        {
+            HtmlDocument doc = Merge(
+                "<html><head><style>p { color: green } .note { color: red }</style></head><body><p class=\"note\">A</p></body></html>",
+                "<html><head><style>p { color: gray } .note { color: blue }</style></head><body><p class=\"note\">B</p></body></html>");
+
+            string[] a = P(doc, "A").GetAttributeValue("class", "").Split(' ');
+            Assert.Contains("note", a);
+            Assert.Contains(a, c => c.StartsWith("HtmlMerger_"));
+            // the clashing class is renamed beside the added one
+            string[] b = P(doc, "B").GetAttributeValue("class", "").Split(' ');
+            Assert.Contains(b, c => c.StartsWith("note_"));
+            Assert.Contains(b, c => c.StartsWith("HtmlMerger_"));
+            Assert.DoesNotContain("note", b);
+        }
+
+        [Fact]
         public void StripVmlThenDetectCharset()
         {
             string html = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=windows-1251\"></head><body>" +

@@ -147,9 +147,9 @@ namespace Zaltenor.SmartFormats.Mergers
 				string url = GetValidURLForFile(filename);
 
 				WebRequest webRequest = WebRequest.Create(url);
-				WebResponse webResponse = webRequest.GetResponse();
+				using WebResponse webResponse = webRequest.GetResponse();
 
-				Stream stream = webResponse.GetResponseStream();
+				using Stream stream = webResponse.GetResponseStream();
 
 				int bytesRead = 0;
 
@@ -264,8 +264,8 @@ namespace Zaltenor.SmartFormats.Mergers
 							{
 								html = html.Remove(pos, pos2 - pos + imperfectEnd.Length);
 							}
-
-							pos++;
+							else
+								pos++;
 						}
 					}
 
@@ -366,8 +366,9 @@ namespace Zaltenor.SmartFormats.Mergers
 			if (target == null)
 				return;
 
+			// The class is added to those the element already has.
 			if (target.tagName.Equals(tag, StringComparison.InvariantCultureIgnoreCase))
-				target.className = className;
+				target.className = string.IsNullOrEmpty(target.className) ? className : target.className + " " + className;
 
 			//Begin child tags scan 
 			mshtml.IHTMLDOMNode domNode = target as mshtml.IHTMLDOMNode;
@@ -384,9 +385,9 @@ namespace Zaltenor.SmartFormats.Mergers
 			if (target == null)
 				return;
 
-			if ((tag.Length == 0 || target.tagName.Equals(tag, StringComparison.InvariantCultureIgnoreCase)) && target.className != null &&
-			    target.className.Equals(className, StringComparison.InvariantCultureIgnoreCase))
-				target.className = newClassName;
+			// Renames the class among the element's classes, e.g. beside one added for a bare tag rule.
+			if ((tag.Length == 0 || target.tagName.Equals(tag, StringComparison.InvariantCultureIgnoreCase)) && target.className != null)
+				target.className = Regex.Replace(target.className, @"(?<!\S)" + Regex.Escape(className) + @"(?!\S)", newClassName, RegexOptions.IgnoreCase);
 
 			//Begin child tags scan 
 			mshtml.IHTMLDOMNode domNode = target as mshtml.IHTMLDOMNode;
