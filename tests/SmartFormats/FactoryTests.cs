@@ -275,6 +275,8 @@ namespace Zaltenor.Tests
             IMerger m = new Factory().GetMerger("text");
             IConvData res = m.Merge(ConvData.CreateFromString("one\r\n\r\ntwo"), ConvData.CreateFromString("three"));
             Assert.Equal(string.Join(Environment.NewLine, "one", "two", "", "three", "", ""), Text(res).Replace("\uFEFF", ""));
+            // a result already read is merged again from its start
+            Assert.Equal(string.Join(Environment.NewLine, "one", "two", "three", "", "four", "", ""), Text(m.Merge(res, ConvData.CreateFromString("four"))).Replace("\uFEFF", ""));
         }
 
         [Fact]

@@ -26,8 +26,9 @@ namespace Zaltenor.SmartFormats.Mergers
 				StreamReader reader = null;
 				if ((data.Status & ConvDataState.Stream) != 0)
 				{
-					//read from input stream
-					reader = new StreamReader(data.Stream, Encoding.Default);
+					//read from input stream, from its start; the caller's stream is left open
+					data.Stream.Position = 0;
+					reader = new StreamReader(data.Stream, Encoding.Default, true, 1024, true);
 				}
 				else
 				{
