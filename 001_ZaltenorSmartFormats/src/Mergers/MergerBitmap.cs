@@ -73,6 +73,8 @@ namespace Zaltenor.SmartFormats.Mergers
 			g.DrawImage(img1.Image, x1, y1);
 			g.DrawImage(img2.Image, x2, y2);
 			g.Dispose();
+			img1.Dispose();
+			img2.Dispose();
 
 			//save to stream and return ConvData
 			MemoryStream st = new MemoryStream();

@@ -30,7 +30,13 @@ namespace Zaltenor.SmartFormats.Mergers
                     }
 
                 }
-                catch { }
+                catch
+                {
+                    // A missing or invalid input fails the merge; a metafile already loaded is released.
+                    if (m[0] != null)
+                        m[0].Dispose();
+                    throw;
+                }
             }
 
             // For example, 100x50 and 80x30 inputs give a 100x80 result.
@@ -47,6 +53,7 @@ namespace Zaltenor.SmartFormats.Mergers
                                        MetafileFrameUnit.Pixel, 
                                        EmfType.EmfOnly);
             gg.ReleaseHdc();
+            gg.Dispose();
 
             Graphics grp = Graphics.FromImage(mf);
             mf.GetMetafileHeader();
@@ -54,12 +61,14 @@ namespace Zaltenor.SmartFormats.Mergers
             grp.PageUnit = GraphicsUnit.Pixel;
             grp.SetClip(rf);
             // The white fill covers the strip left beside the narrower picture.
-            grp.FillRectangle(new SolidBrush(Color.White), rf);
+            grp.FillRectangle(Brushes.White, rf);
 
             grp.DrawImage(m[0], 0, 0);
             grp.DrawImage(m[1], 0, m[0].Height);
 
             grp.Dispose();
+            m[0].Dispose();
+            m[1].Dispose();
 
             IntPtr hEmf = mf.GetHenhmetafile();
             // The first call with a null buffer returns the required size; the second call fills
@@ -68,6 +77,8 @@ namespace Zaltenor.SmartFormats.Mergers
             byte[] buffer = new byte[size_emf];
 
             Win32NativeMethods.GetEnhMetaFileBits(hEmf, size_emf, buffer);
+            Win32NativeMethods.DeleteEnhMetaFile(hEmf);
+            mf.Dispose();
 
             MemoryStream stream = new MemoryStream((int)size_emf);
             stream.Write(buffer, 0, (int)size_emf);
