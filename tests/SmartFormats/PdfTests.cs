@@ -209,6 +209,10 @@ namespace Zaltenor.Tests
             System.Func<IConvData> data = () => ConvData.CreateFromStream(new MemoryStream(pdf));
             Assert.Throws<System.NullReferenceException>(() => merger.Merge(data(), data()));
             Assert.Equal(2, Directory.GetFiles(merger.TmpFolder, "*.pdf").Length);
+            // documents holding both a file and a stream take the same way
+            merger = (MergerPdf)new Factory().GetMerger("pdf");
+            Assert.Throws<System.NullReferenceException>(() => merger.Merge(new FileAndStream(Write("b.pdf", "%PDF-1.4")), new FileAndStream(Write("b.pdf", "%PDF-1.4"))));
+            Assert.Equal(2, Directory.GetFiles(merger.TmpFolder, "*.pdf").Length);
         }
 
         [Fact]
@@ -231,6 +235,22 @@ namespace Zaltenor.Tests
                 Assert.False(acc.IsEmpty);
             }
             Assert.Equal(1, PdfReader.Open(Path.Combine(dir, "acc.pdf"), PdfDocumentOpenMode.Import).PageCount);
+        }
+
+        // A caller's document with both the file and stream flags set.
+        class FileAndStream : IConvData
+        {
+            public FileAndStream(string file) { FileName = file; }
+            public BrCumbElem BrCumbElem { get; set; }
+            public string FileName { get; }
+            public Stream Stream => new MemoryStream(File.ReadAllBytes(FileName));
+            public bool Empty => false;
+            public ConvDataState Status => ConvDataState.All;
+            public void Save(string pathToFile) => File.Copy(FileName, pathToFile, true);
+            public string Source { get; set; }
+            public bool MergeFailure { get; set; }
+            public int MergeErrorCode { get; set; }
+            public void Dispose() { }
         }
     }
 }

@@ -19,9 +19,8 @@ namespace Zaltenor.SmartFormats.Mergers
 
 		public override IConvData Merge(IConvData doc1, IConvData doc2)
 		{
-			// Status is compared with == here, so a status that has both flags set matches none of
-			// the branches and the method returns null.
-			if (doc1.Status == ConvDataState.Stream && doc2.Status == ConvDataState.Stream)
+			// Status is tested by its flags; a document with both flags set is taken from its stream.
+			if ((doc1.Status & ConvDataState.Stream) != 0 && (doc2.Status & ConvDataState.Stream) != 0)
 			{
 				string tmpDocPath = Path.Combine(TmpFolder, Path.GetRandomFileName() + ".pdf");
 				doc1.Save(tmpDocPath);
@@ -29,10 +28,11 @@ namespace Zaltenor.SmartFormats.Mergers
 				doc2.Save(tmpDocPath2);
 
 				DebenuPDFLibraryDLL0914.PDFLibrary qp = Converters.PdfHelper.QuickPDF;
-				// The output name has no .pdf extension, and the temporary files are never
-				// deleted.
+				// The output name has no .pdf extension; the output and a temporary copy returned
+				// on failure stay in TmpFolder as the result's file, the other copies are deleted.
 				string destPath3 = Path.Combine(TmpFolder, Path.GetRandomFileName());
 				int iRetVal = qp.MergeFiles(tmpDocPath, tmpDocPath2, destPath3);
+				File.Delete(tmpDocPath2);
 				bool fail = iRetVal == 0;
 				if (fail)
 				{
@@ -45,11 +45,12 @@ namespace Zaltenor.SmartFormats.Mergers
 				}
 				else
 				{
+					File.Delete(tmpDocPath);
 					IConvData dd = ConvData.CreateFromFile(destPath3);
 					return dd;
 				}
 			}
-			else if (doc1.Status == ConvDataState.Stream && doc2.Status == ConvDataState.File)
+			else if ((doc1.Status & ConvDataState.Stream) != 0 && (doc2.Status & ConvDataState.File) != 0)
 			{
 				string tmpDocPath = Path.Combine(TmpFolder, Path.GetRandomFileName() + ".pdf");
 				doc1.Save(tmpDocPath);
@@ -67,11 +68,12 @@ namespace Zaltenor.SmartFormats.Mergers
 				}
 				else
 				{
+					File.Delete(tmpDocPath);
 					IConvData dd = ConvData.CreateFromFile(destPath3);
 					return dd;
 				}
 			}
-			else if (doc1.Status == ConvDataState.File && doc2.Status == ConvDataState.Stream)
+			else if ((doc1.Status & ConvDataState.File) != 0 && (doc2.Status & ConvDataState.Stream) != 0)
 			{
 				string tmpDocPath2 = Path.Combine(TmpFolder, Path.GetRandomFileName() + ".pdf");
 				doc2.Save(tmpDocPath2);
@@ -79,6 +81,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				DebenuPDFLibraryDLL0914.PDFLibrary qp = Converters.PdfHelper.QuickPDF;
 				string destPath3 = Path.Combine(TmpFolder, Path.GetRandomFileName());
 				int iRetVal = qp.MergeFiles(doc1.FileName, tmpDocPath2, destPath3);
+				File.Delete(tmpDocPath2);
 				bool fail = iRetVal == 0;
 				if (fail)
 				{
