@@ -109,8 +109,9 @@ namespace Zaltenor.SmartFormats.Accumulators
 					else
 					{
 						// On failure the new output path is deleted and currentPdfFile keeps its
-						// earlier content, so this file is left out of the result.
+						// earlier content; the failure is thrown with the engine's error code.
 						int err = pdf.LastErrorCode();
+						throw new ApplicationException("Cannot append " + fname + " to the PDF, error code " + err);
 					}
 				}
 			}
