@@ -53,11 +53,10 @@ namespace Zaltenor.SmartFormats.Accumulators
             if (aSize == 1)
             {
                 String firstPath = arrayList[0];
-                // A single source is copied without overwrite, so an existing target makes the
-                // copy throw.
+                // A single source is copied, overwriting an existing target as the merge does.
                 if (File.Exists(firstPath) && firstPath != fileName.ToString())
                 {
-                    System.IO.File.Copy(firstPath, fileName.ToString());
+                    System.IO.File.Copy(firstPath, fileName.ToString(), true);
                 }
                 return;
             }
@@ -74,12 +73,19 @@ namespace Zaltenor.SmartFormats.Accumulators
                         // starts on a new page.
                         documentBase.InsertParagraph().InsertPageBreakAfterSelf();
 
-                        DocX hd = DocX.Load(file); //Open the second document.
-                        hd.InsertParagraph();
-                        documentBase.InsertDocument(hd, true, true, Xceed.Document.NET.MergingMode.Both);
+                        using (DocX hd = DocX.Load(file)) //Open the second document.
+                        {
+                            hd.InsertParagraph();
+                            documentBase.InsertDocument(hd, true, true, Xceed.Document.NET.MergingMode.Both);
+                        }
 
                     }
-                    catch { }
+                    catch (Exception e)
+                    {
+                        // A document that cannot be read or merged fails the save, rather than
+                        // being left out behind a stray page break.
+                        throw new ApplicationException("Cannot merge " + file, e);
+                    }
                 }
                 documentBase.SaveAs(fileName.ToString());
             }
