@@ -336,6 +336,7 @@ namespace Zaltenor.Toys
 			if(Started)
 				return;
 			_started.Set();
+			Exception = null;
 			_report_sw.Start();
 			if(_bgwork == null)
 				_NotifyAdd(null);

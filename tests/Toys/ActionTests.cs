@@ -37,6 +37,20 @@ namespace Zaltenor.Tests
             Assert.Same(a, current);
             Assert.Null(ActionManager.CurrentAction);
             Assert.False(a.Started);
+
+            // A run after a failed one reports progress, not the old error.
+            int errors = 0;
+            a.EventException += (s, e) => errors++;
+            var body = a.Body;
+            a.Body = t => throw new InvalidOperationException("boom");
+            a.Run();
+            Assert.IsType<InvalidOperationException>(a.Exception);
+            a.Body = body;
+            percents.Clear();
+            a.Run();
+            Assert.Equal(new[] { 25, 50, 75, 100 }, percents);
+            Assert.Null(a.Exception);
+            Assert.Equal(1, errors);
         }
 
         [Fact]
