@@ -172,9 +172,10 @@ namespace Zaltenor.Toys
                 foreach (string drive in drives)
                 {
                     // Every drive adds to the same collections, and they are not cleared between
-                    // drives.
-                    res += enumerator.Enumerate(drive);
+                    // drives, so the count of the last drive's walk is the total.
+                    res = enumerator.Enumerate(drive);
                 }
+                enumerator.RootFolder = folder;
             }
 
             return res;
