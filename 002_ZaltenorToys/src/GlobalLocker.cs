@@ -21,7 +21,9 @@ namespace Zaltenor.Toys
 
 		~GlobalLocker()
 		{
-			Dispose();
+			// The finalizer thread does not own the mutex, so it only closes the handle.
+			if (_mutex != null)
+				_mutex.Close();
 		}
 
 		public void Dispose()
@@ -29,6 +31,7 @@ namespace Zaltenor.Toys
 			if (_mutex != null)
 			{
 				_mutex.ReleaseMutex();
+				_mutex.Close();
 				_mutex = null;
 			}
 		}
