@@ -28,9 +28,9 @@ namespace Zaltenor.Toys
 		public const string ControlPanel = MyComputer + @"\" + "::{21EC2020-3AEA-1069-A2DD-08002B30309D}";
 
 		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-		private static extern int GetModuleFileName(int hModule, StringBuilder strFullPath, int nSize);
+		private static extern int GetModuleFileName(IntPtr hModule, StringBuilder strFullPath, int nSize);
 		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-		private static extern int GetModuleHandle(string ModuleName);
+		private static extern IntPtr GetModuleHandle(string ModuleName);
 
 		public static bool IsThisDirectory(string path)
 		{
@@ -63,7 +63,7 @@ namespace Zaltenor.Toys
 		}
 		public static string GetModulePath(string module)
 		{
-			int handle = GetModuleHandle(module);
+			IntPtr handle = GetModuleHandle(module);
 			StringBuilder sb = new StringBuilder(1024);
 			// The 1024-character buffer and the call's return value bound the path. The result is
 			// not checked.

@@ -42,11 +42,11 @@ namespace Zaltenor.Read64bitRegistryFrom32bitApp{
 	/// </summary>
 	public static class RegistryWOW6432{
 		[DllImport("Advapi32.dll")]
-		static extern uint RegOpenKeyEx(nuint hKey, string lpSubKey, uint ulOptions, int samDesired, out int phkResult);
+		static extern uint RegOpenKeyEx(nuint hKey, string lpSubKey, uint ulOptions, int samDesired, out nuint phkResult);
 		[DllImport("Advapi32.dll")]
-		static extern uint RegCloseKey(int hKey);
+		static extern uint RegCloseKey(nuint hKey);
 		[DllImport("advapi32.dll")]
-		public static extern int RegQueryValueEx( int hKey, string lpValueName, int lpReserved, ref uint lpType, System.Text.StringBuilder lpData, ref uint lpcbData);
+		public static extern int RegQueryValueEx( nuint hKey, string lpValueName, nuint lpReserved, ref uint lpType, System.Text.StringBuilder lpData, ref uint lpcbData);
 
 
 
@@ -88,7 +88,7 @@ namespace Zaltenor.Read64bitRegistryFrom32bitApp{
 		/// <returns>The key value, or null</returns>
 		public static String GetRegKey64(nuint inHive, String inKeyName, RegSAM in32or64key, String inPropertyName){
 			// Stays 0 when the open fails, which the finally block uses to skip RegCloseKey.
-			var hkey=0;
+			nuint hkey=0;
 
 			try{
 				// Opens with query rights only; any nonzero Win32 status means the key or the view
