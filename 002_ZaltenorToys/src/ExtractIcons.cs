@@ -37,7 +37,7 @@ namespace Zaltenor.Toys
 				flags |= SHGFI.SHGFI_SMALLICON;
 
 			if (selected)
-				flags |= SHGFI.SHGFI_OPENICON;
+				flags |= SHGFI.SHGFI_SELECTED;
 
 			{
 				// A non-zero result means the shell found the path and filled shellInfo.
@@ -55,7 +55,10 @@ namespace Zaltenor.Toys
 				}
 			}
 
-			return Icon.FromHandle(shellInfo.hIcon);
+			// FromHandle does not own the shell's handle: keep a copy and destroy the handle.
+			Icon icon = (Icon)Icon.FromHandle(shellInfo.hIcon).Clone();
+			Win32.DestroyIcon(shellInfo.hIcon);
+			return icon;
 		}
 
 		public static Icon ExtractIcon(string path, int index)
@@ -65,8 +68,11 @@ namespace Zaltenor.Toys
 
 			// One icon is read at index in both sizes, but only the small one is returned.
 			Win32.ExtractIconEx(path, index, largeIcons, smallIcons, 1);
+			Win32.DestroyIcon(largeIcons[0]);
 
-			return Icon.FromHandle(smallIcons[0]);
+			Icon icon = (Icon)Icon.FromHandle(smallIcons[0]).Clone();
+			Win32.DestroyIcon(smallIcons[0]);
+			return icon;
 		}
 
 		public static Icon GetShellIcon(int index)
@@ -91,7 +97,8 @@ namespace Zaltenor.Toys
 			{
 				if (!String.IsNullOrEmpty(path))
 				{
-					image = GetAssociated(path).ToBitmap();
+					using (Icon icon = GetAssociated(path))
+						image = icon.ToBitmap();
 				}
 				else
 				{
@@ -111,6 +118,11 @@ namespace Zaltenor.Toys
 			{
 				throw new ErrorException(e.Message, e);
 			}
+			finally
+			{
+				if (image != null && image != default_image)
+					image.Dispose();
+			}
 		}
 
 		internal class Win32
@@ -126,6 +138,9 @@ namespace Zaltenor.Toys
 				 IntPtr[] phiconLarge,
 				 IntPtr[] phiconSmall,
 				 uint nIcons);
+
+			[DllImport("user32.dll")]
+			public static extern bool DestroyIcon(IntPtr hIcon);
 		}
 
 		/// <summary>
