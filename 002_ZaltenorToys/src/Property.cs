@@ -185,7 +185,7 @@ namespace Zaltenor.Toys
 			w.WriteAttributeString("Description", _desc);
 			w.WriteAttributeString("ValueType", _type.ToString());
 			// Only Enum lists are written. Bool lists are rebuilt by Initialize on read.
-			if (Type == ValueType.Enum && _enum.Length > 0)
+			if (Type == ValueType.Enum && _enum != null && _enum.Length > 0)
 			{
 				w.WriteStartElement("PossibleValues");
 
@@ -207,8 +207,8 @@ namespace Zaltenor.Toys
 		public object Clone()
 		{
 			Property clone = new Property();
-			clone._value = (string)_value.Clone();
-			clone._desc = (string)_desc.Clone();
+			clone._value = _value;
+			clone._desc = _desc;
 			clone._dirty = _dirty;
 			clone._type = _type;
 			if (_enum != null)
@@ -246,7 +246,7 @@ namespace Zaltenor.Toys
 				result = true;
 			else if (string.IsNullOrEmpty(valueToTest) && string.IsNullOrEmpty(a))
 				result = true;
-			else if (a.Equals(valueToTest, StringComparison.CurrentCultureIgnoreCase))
+			else if (string.Equals(a, valueToTest, StringComparison.CurrentCultureIgnoreCase))
 				result = true;
 
 			return result;
@@ -301,7 +301,7 @@ namespace Zaltenor.Toys
 		#endregion
 
 		/// <summary>
-		/// A changed type takes the new value as a default, and the description is always replaced.
+		/// A changed type takes the new value and list as defaults; the description is always replaced.
 		/// An Enum takes the new list and keeps its value only if that list still contains it.
 		/// </summary>
 		public void Update(Property new_p)
@@ -311,6 +311,7 @@ namespace Zaltenor.Toys
 				// Oops, wrong type, so use new most possible defaults
 				_type = new_p._type;
 				Value = new_p.Value;
+				_enum = new_p._enum;
 			}
 
 			// New description
@@ -320,7 +321,7 @@ namespace Zaltenor.Toys
 			if (Type == ValueType.Enum)
 			{
 				_enum = new_p._enum;
-				List<string> list = new List<string>(_enum);
+				List<string> list = new List<string>(_enum ?? new string[0]);
 				if (!list.Contains(Value))
 				{
 					Value = new_p.Value;
