@@ -140,9 +140,9 @@ namespace Zaltenor.Toys
                     // Linear estimate from the rate so far. For total 100 and step 25 after 10 s,
                     // this gives 75 × 10 s / 25 = 30 s. Abs keeps the result positive when the
                     // step overshoots the total.
-                    res = TimeSpan.FromTicks(
+                    res = TimeSpan.FromTicks((long)(
                     ( Math.Abs(_total - _step)
-                        * ElapsedTime.Ticks) / _step);
+                        * (double)ElapsedTime.Ticks) / _step));
                 }
 
                 return res;
