@@ -12,11 +12,13 @@ namespace Zaltenor.Toys
 			try
 			{
 				// For NT
-				RegistryKey pkey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\MICROSOFT\Windows NT\CurrentVersion");
-				// A missing key leaves pkey null, so the exception is caught and the next key is
-				// tried.
-				pid = pkey.GetValue("ProductId").ToString();
-				return pid;
+				using (RegistryKey pkey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\MICROSOFT\Windows NT\CurrentVersion"))
+				{
+					// A missing key leaves pkey null, so the exception is caught and the next key is
+					// tried.
+					pid = pkey.GetValue("ProductId").ToString();
+					return pid;
+				}
 			}
 			catch
 			{
@@ -25,8 +27,8 @@ namespace Zaltenor.Toys
 			try
 			{
 				// For non NT
-				RegistryKey pkey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\MICROSOFT\Windows\CurrentVersion");
-				pid = pkey.GetValue("ProductId").ToString();
+				using (RegistryKey pkey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\MICROSOFT\Windows\CurrentVersion"))
+					pid = pkey.GetValue("ProductId").ToString();
 			}
 			catch
 			{

@@ -59,6 +59,8 @@ namespace Zaltenor.Toys{
             }
             catch{
             }
+            if (_key != null)
+                _key.Close();
             _key = Registry.LocalMachine;
             if (string.IsNullOrEmpty(label)){
                 try{
@@ -70,8 +72,7 @@ namespace Zaltenor.Toys{
                 catch{
                 }
             }
-            // Closes only the last key opened; the user-hive key stays open when a label is found
-            // there, and the root key is closed when nothing is found.
+            // Closes the machine-hive key; the user-hive key was closed above.
             if (_key != null)
                 _key.Close();
             return label;
@@ -100,7 +101,8 @@ namespace Zaltenor.Toys{
                 return bl.bo.m();
             }
             else{
-                return keyBase.GetValue(bl.bo.M(),bl.bo.R()).ToString();
+                using (keyBase)
+                    return keyBase.GetValue(bl.bo.M(),bl.bo.R()).ToString();
             }
         }
     }

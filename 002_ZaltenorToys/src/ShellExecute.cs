@@ -22,7 +22,7 @@ namespace Zaltenor.Toys
         /// CharSet.Auto here and on the struct must agree, so the string fields are marshalled in
         /// the width the chosen ShellExecuteEx expects.
         /// </summary>
-        [DllImport("shell32.dll", CharSet = CharSet.Auto)]
+        [DllImport("shell32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern bool ShellExecuteEx(ref ShellExecuteInfo lpExecInfo);
 
         /// <summary>
@@ -63,7 +63,9 @@ namespace Zaltenor.Toys
             info.Password = null;
             info.Arguments = args;
 
-            Process.Start(info);
+            using (Process.Start(info))
+            {
+            }
         }
 
         /// <summary>

@@ -313,12 +313,11 @@ namespace Zaltenor.Toys
                     // The file is opened in append mode and closed for every line, and each line
                     // is written as UTF-16 text prefixed with "> ". Write failures are dropped so
                     // logging never breaks the caller.
-                    FileStream sd = File.Open(_log_file, FileMode.Append, FileAccess.Write);
-                    StreamWriter stw = new StreamWriter(sd, Encoding.Unicode);
-
-                    stw.WriteLine("> " + text);
-
-                    stw.Close();
+                    using (FileStream sd = File.Open(_log_file, FileMode.Append, FileAccess.Write))
+                    using (StreamWriter stw = new StreamWriter(sd, Encoding.Unicode))
+                    {
+                        stw.WriteLine("> " + text);
+                    }
                 }
                 catch { }
             }

@@ -108,9 +108,11 @@ namespace Zaltenor.Toys.FileAssociation
                     RegistryKey app = null;
                     app = classes.CreateSubKey(fileName);
                     if (app != null)
-                        app = app.CreateSubKey("shell");
+                        using (RegistryKey parent = app)
+                            app = parent.CreateSubKey("shell");
                     if (app != null)
-                        app = app.CreateSubKey("open");
+                        using (RegistryKey parent = app)
+                            app = parent.CreateSubKey("open");
                     if (app != null)
                     {
                         Assembly ass = Assembly.GetEntryAssembly();
@@ -147,17 +149,20 @@ namespace Zaltenor.Toys.FileAssociation
                     RegistryKey progIDKey = null;
                     progIDKey = classes.CreateSubKey(progid);
                     if (progIDKey != null)
-                        progIDKey = progIDKey.CreateSubKey("shell");
+                        using (RegistryKey parent = progIDKey)
+                            progIDKey = parent.CreateSubKey("shell");
                     if (progIDKey != null)
                     {
                         // Makes open the default verb used on double-click.
                         progIDKey.SetValue(String.Empty, "open", RegistryValueKind.String);
-                        progIDKey = progIDKey.CreateSubKey("open");
+                        using (RegistryKey parent = progIDKey)
+                            progIDKey = parent.CreateSubKey("open");
                     }
                     if (progIDKey != null)
                     {
                         progIDKey.SetValue(String.Empty, "&Open", RegistryValueKind.String);
-                        progIDKey = progIDKey.CreateSubKey("command");
+                        using (RegistryKey parent = progIDKey)
+                            progIDKey = parent.CreateSubKey("command");
                     }
                     if (progIDKey != null)
                     {
@@ -242,7 +247,9 @@ namespace Zaltenor.Toys.FileAssociation
                     RegistryKey extRootProgID = extRoot.CreateSubKey(progid);
                     if (extRootProgID != null)
                     {
-                        extRootProgID.CreateSubKey("ShellNew");
+                        using (extRootProgID.CreateSubKey("ShellNew"))
+                        {
+                        }
                         extRootProgID.Close();
                     }
                 }
