@@ -58,7 +58,7 @@ namespace Zaltenor.Toys{
 			info.FilePath = path.Substring(0, begin);
 			int param     = path.IndexOf(bl.bo.J(), begin);
 			// The flag is read only when at least one character follows the parameter separator;
-			// otherwise everything after the file is taken as the folder.
+			// otherwise everything after the file and its separator is taken as the folder.
 			if(param > 0 && param < path.Length - 1){
 				// Skips the two-character separator between file and folder.
 				begin += 2;
@@ -66,7 +66,7 @@ namespace Zaltenor.Toys{
 				info.Folder = path.Substring(begin, param - begin);
 			}
 			else{
-				info.Folder = path.Substring(begin);
+				info.Folder = path.Substring(begin + 2);
 			}
 			return info;
 		}
