@@ -63,9 +63,8 @@ namespace Zaltenor.Toys
             info.Password = null;
             info.Arguments = args;
 
-            using (Process.Start(info))
-            {
-            }
+            // Start gives null when no new process was started.
+            Process.Start(info)?.Dispose();
         }
 
         /// <summary>

@@ -247,9 +247,7 @@ namespace Zaltenor.Toys.FileAssociation
                     RegistryKey extRootProgID = extRoot.CreateSubKey(progid);
                     if (extRootProgID != null)
                     {
-                        using (extRootProgID.CreateSubKey("ShellNew"))
-                        {
-                        }
+                        extRootProgID.CreateSubKey("ShellNew")?.Close();
                         extRootProgID.Close();
                     }
                 }
