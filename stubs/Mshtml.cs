@@ -196,9 +196,9 @@ namespace mshtml
 
     class Node : IHTMLDOMNode
     {
-        internal readonly HtmlNode N;
+        internal readonly HtmlNode HtmlNode;
 
-        internal Node(HtmlNode n) { N = n; }
+        internal Node(HtmlNode n) { HtmlNode = n; }
 
         // Elements answer IHTMLElement too; text and comments are plain nodes.
         internal static Node Wrap(HtmlNode n)
@@ -216,12 +216,12 @@ namespace mshtml
 
         public IHTMLDOMNode appendChild(IHTMLDOMNode newChild)
         {
-            N.AppendChild(Detach(((Node)newChild).N));
+            HtmlNode.AppendChild(Detach(((Node)newChild).HtmlNode));
             return newChild;
         }
 
-        public IHTMLDOMNode firstChild { get { return Wrap(N.FirstChild); } }
-        public IHTMLDOMNode nextSibling { get { return Wrap(N.NextSibling); } }
+        public IHTMLDOMNode firstChild { get { return Wrap(HtmlNode.FirstChild); } }
+        public IHTMLDOMNode nextSibling { get { return Wrap(HtmlNode.NextSibling); } }
     }
 
     class Element : Node, IHTMLElement, IHTMLStyle
@@ -234,25 +234,25 @@ namespace mshtml
             return name == "className" ? "class" : name.ToLowerInvariant();
         }
 
-        public string id { get { return N.GetAttributeValue("id", null); } set { N.SetAttributeValue("id", value); } }
-        public string className { get { return N.GetAttributeValue("class", null); } set { N.SetAttributeValue("class", value); } }
-        public string tagName { get { return N.Name.ToUpperInvariant(); } }
-        public string innerHTML { get { return N.InnerHtml; } set { N.InnerHtml = value; } }
-        public string outerHTML { get { return N.OuterHtml; } }
+        public string id { get { return HtmlNode.GetAttributeValue("id", null); } set { HtmlNode.SetAttributeValue("id", value); } }
+        public string className { get { return HtmlNode.GetAttributeValue("class", null); } set { HtmlNode.SetAttributeValue("class", value); } }
+        public string tagName { get { return HtmlNode.Name.ToUpperInvariant(); } }
+        public string innerHTML { get { return HtmlNode.InnerHtml; } set { HtmlNode.InnerHtml = value; } }
+        public string outerHTML { get { return HtmlNode.OuterHtml; } }
         public IHTMLStyle style { get { return this; } }
 
         public object getAttribute(string strAttributeName, int lFlags)
         {
-            return N.GetAttributeValue(Attr(strAttributeName), null);
+            return HtmlNode.GetAttributeValue(Attr(strAttributeName), null);
         }
 
         public void setAttribute(string strAttributeName, object AttributeValue, int lFlags)
         {
-            N.SetAttributeValue(Attr(strAttributeName), Convert.ToString(AttributeValue));
+            HtmlNode.SetAttributeValue(Attr(strAttributeName), Convert.ToString(AttributeValue));
         }
 
         // IHTMLStyle: the element's style attribute
-        public string cssText { get { return N.GetAttributeValue("style", null); } set { N.SetAttributeValue("style", value); } }
+        public string cssText { get { return HtmlNode.GetAttributeValue("style", null); } set { HtmlNode.SetAttributeValue("style", value); } }
 
         public object backgroundColor
         {
