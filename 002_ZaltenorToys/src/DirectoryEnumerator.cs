@@ -165,7 +165,7 @@ namespace Zaltenor.Toys
         {
             long res = 0;
 
-            if (folder == "::{20D04FE0-3AEA-1069-A2D8-08002B30309D}")
+            if (folder == Folders.MyComputer)
             {
                 // enumerate drives
                 string[] drives = Environment.GetLogicalDrives();
@@ -260,7 +260,7 @@ namespace Zaltenor.Toys
         /// <param name="di">Parent directory to enumerate</param>
         private void _Enumerate(DirectoryInfo di)
         {
-            FileSystemInfo[] fsia;
+            FileSystemInfo[] entries;
 
             try
             {
@@ -268,7 +268,7 @@ namespace Zaltenor.Toys
                 _currFolder = di.FullName;
 
                 // Get current dir elements
-                fsia = di.GetFileSystemInfos();
+                entries = di.GetFileSystemInfos();
             }
             //NOTE: System.IO.DirectoryNotFoundException exc for removable CD with no disk
             catch (Exception e)
@@ -290,7 +290,7 @@ namespace Zaltenor.Toys
             }
 
             // Process current dir elements
-            _ProcessEntries(fsia);
+            _ProcessEntries(entries);
 
             // Callback hook - enumerating step
             if (null != EnumetareStep)
