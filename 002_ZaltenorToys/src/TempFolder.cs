@@ -5,14 +5,14 @@ namespace Zaltenor.Toys
 {
 	public static class TempFolder
 	{
-		public static string ProcessFolder { get { return _app; } }
+		public static string ProcessFolder { get { return _processFolder; } }
 
 		static int _pid = Process.GetCurrentProcess().Id;
 		/// <summary>
 		/// Each process uses a subfolder named after its process id, which CleanUp relies on to
 		/// find folders of ended processes.
 		/// </summary>
-		static string _app = Path.Combine(Folders.TempFolder, _pid.ToString());
+		static string _processFolder = Path.Combine(Folders.TempFolder, _pid.ToString());
 
 		public static string CreateFolder()
 		{
