@@ -18,7 +18,7 @@ namespace Zaltenor.Toys
             {
                 lock (_lock)
                 {
-                    return _array.Count;
+                    return _items.Count;
                 }
             }
         }
@@ -36,7 +36,7 @@ namespace Zaltenor.Toys
         {
             lock (_lock)
             {
-                _array.Add(item);
+                _items.Add(item);
                 // Signalled inside the lock so a consumer woken here always finds the new item.
                 _event.Set();
             }
@@ -47,7 +47,7 @@ namespace Zaltenor.Toys
         {
             lock (_lock)
             {
-                _array.Clear();
+                _items.Clear();
             }
         }
         /// <summary>Searches for the first contains.</summary>
@@ -59,7 +59,7 @@ namespace Zaltenor.Toys
         {
             lock (_lock)
             {
-                return _array.Contains(item);
+                return _items.Contains(item);
             }
         }
         /// <summary>Copies the to.</summary>
@@ -70,7 +70,7 @@ namespace Zaltenor.Toys
         {
             lock (_lock)
             {
-                _array.CopyTo(array, arrayIndex);
+                _items.CopyTo(array, arrayIndex);
             }
         }
         /// <summary>Removes the given item.</summary>
@@ -82,10 +82,10 @@ namespace Zaltenor.Toys
         {
             lock (_lock)
             {
-                return _array.Remove(item);
+                return _items.Remove(item);
             }
         }
-        List<T> _array = new List<T>();
+        List<T> _items = new List<T>();
         object _lock = new object();
         System.Threading.AutoResetEvent _event = new System.Threading.AutoResetEvent(false);
 
@@ -94,7 +94,7 @@ namespace Zaltenor.Toys
             lock (_lock)
             {
                 // Enumerates a copy, so callers may iterate while other threads change the queue.
-                return new List<T>(_array).GetEnumerator();
+                return new List<T>(_items).GetEnumerator();
             }
         }
 
@@ -111,11 +111,11 @@ namespace Zaltenor.Toys
         {
             lock (_lock)
             {
-                foreach (T t in _array)
+                foreach (T t in _items)
                 {
                     to.Add(t);
                 }
-                _array.Clear();
+                _items.Clear();
             }
         }
         /// <summary>
