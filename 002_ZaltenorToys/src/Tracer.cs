@@ -97,8 +97,8 @@ namespace Zaltenor.Toys
             // and treated as Critical.
             if (CommonException.IsThisCommonException(e))
             {
-               CommonException tempe = e as CommonException;
-                TraceException(e, tempe.NeedToShow, tempe.Level);
+               CommonException commonException = e as CommonException;
+                TraceException(e, commonException.NeedToShow, commonException.Level);
             }
             else
             {
@@ -114,8 +114,8 @@ namespace Zaltenor.Toys
         {
             if (CommonException.IsThisCommonException(e))
             {
-                CommonException tempe = e as CommonException;
-                TraceException(e, tempe.NeedToShow, level);
+                CommonException commonException = e as CommonException;
+                TraceException(e, commonException.NeedToShow, level);
             }
             else
             {
@@ -127,8 +127,8 @@ namespace Zaltenor.Toys
         {
             if (CommonException.IsThisCommonException(e))
             {
-                CommonException tempe = e as CommonException;
-                TraceException(e, show, tempe.Level);
+                CommonException commonException = e as CommonException;
+                TraceException(e, show, commonException.Level);
             }
             else
             {
@@ -138,7 +138,7 @@ namespace Zaltenor.Toys
 
         public static void TraceException(CommonException e)
         {
-            TraceException(e as Exception, e.NeedToShow, e.Level);
+            TraceException(e, e.NeedToShow, e.Level);
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace Zaltenor.Toys
         /// <returns>Header text</returns>
         private static string _InitHeader()
         {
-            string temp = ""
+            return ""
                 + "==============================================================" + Environment.NewLine
                 + Application.ProductName + " " + Application.ProductVersion.ToString() + Environment.NewLine
                 + "==============================================================" + Environment.NewLine
@@ -297,7 +297,6 @@ namespace Zaltenor.Toys
                 + Environment.NewLine
                 + "--------------------------------------------------------------" + Environment.NewLine
                 + Environment.NewLine;
-            return temp;
         }
 
         /// <summary>
@@ -313,10 +312,10 @@ namespace Zaltenor.Toys
                     // The file is opened in append mode and closed for every line, and each line
                     // is written as UTF-16 text prefixed with "> ". Write failures are dropped so
                     // logging never breaks the caller.
-                    using (FileStream sd = File.Open(_log_file, FileMode.Append, FileAccess.Write))
-                    using (StreamWriter stw = new StreamWriter(sd, Encoding.Unicode))
+                    using (FileStream stream = File.Open(_log_file, FileMode.Append, FileAccess.Write))
+                    using (StreamWriter writer = new StreamWriter(stream, Encoding.Unicode))
                     {
-                        stw.WriteLine("> " + text);
+                        writer.WriteLine("> " + text);
                     }
                 }
                 catch { }
@@ -407,18 +406,18 @@ namespace Zaltenor.Toys
         /// <summary>
         /// Generate class properties report
         /// </summary>
-        /// <param name="ts">Type of info class</param>
+        /// <param name="type">Type of info class</param>
         /// <returns>Info about class</returns>
-        private static string _GenerateClassPropInfo(Type ts)
+        private static string _GenerateClassPropInfo(Type type)
         {
             string temp = "";
             // A throwing getter ends the listing for this class, keeping the lines gathered before
             // it.
             try
             {
-                temp += "Information from class: " + ts.FullName + Environment.NewLine;
+                temp += "Information from class: " + type.FullName + Environment.NewLine;
                 // Lists every public property with its current value, one per line.
-                PropertyInfo[] pis = ts.GetProperties();
+                PropertyInfo[] pis = type.GetProperties();
                 for (int i = 0; i < pis.Length; i++)
                 {
                     // For static properties the target argument is ignored, so the object passed
