@@ -111,14 +111,14 @@ namespace Zaltenor.Toys
         {
             get
             {
-                TimeSpan temp;
-                temp = ElapsedTime;
+                TimeSpan elapsed;
+                elapsed = ElapsedTime;
                 // Hours is the 0–23 component, so whole days are dropped: 25 hours shows as
                 // 01:00:00.
                 return (
-                    temp.Hours.ToString("D2") + ":"
-                    + temp.Minutes.ToString("D2") + ":"
-                    + temp.Seconds.ToString("D2"));
+                    elapsed.Hours.ToString("D2") + ":"
+                    + elapsed.Minutes.ToString("D2") + ":"
+                    + elapsed.Seconds.ToString("D2"));
             }
         }
 
@@ -156,12 +156,12 @@ namespace Zaltenor.Toys
         {
             get
             {
-                TimeSpan temp;
-                temp = RemainingTime;
+                TimeSpan remaining;
+                remaining = RemainingTime;
                 return (
-                    temp.Hours.ToString("D2") + ":"
-                    + temp.Minutes.ToString("D2") + ":"
-                    + temp.Seconds.ToString("D2"));
+                    remaining.Hours.ToString("D2") + ":"
+                    + remaining.Minutes.ToString("D2") + ":"
+                    + remaining.Seconds.ToString("D2"));
             }
         }
 
