@@ -17,10 +17,10 @@ namespace Zaltenor.Toys
                 result = source;
             else
             {
-                Image.GetThumbnailImageAbort myCallback = new Image.GetThumbnailImageAbort(_ThumbnailImageAbortDelegate);
+                Image.GetThumbnailImageAbort callback = new Image.GetThumbnailImageAbort(_ThumbnailImageAbortDelegate);
                 // The source is returned unchanged when it already has the requested size, so
                 // callers must not dispose the result without checking it is a new image.
-                result = source.GetThumbnailImage(width, height, myCallback, IntPtr.Zero);
+                result = source.GetThumbnailImage(width, height, callback, IntPtr.Zero);
             }
             return result;
         }
