@@ -101,16 +101,16 @@ namespace Zaltenor.Read64bitRegistryFrom32bitApp{
 				// lpcbData counts bytes while the StringBuilder capacity counts characters; a
 				// value larger than this buffer makes RegQueryValueEx return nonzero, giving null.
 				uint lpcbData = 1024;
-				var AgeBuffer = new System.Text.StringBuilder ( 1024 );
+				var valueBuffer = new System.Text.StringBuilder ( 1024 );
 
 				int res = RegQueryValueEx ( hkey, inPropertyName, 0,
-				                            ref lpType, AgeBuffer, ref lpcbData );
+				                            ref lpType, valueBuffer, ref lpcbData );
 				if(res!=0){
 					return null;
 				}
 				// The type in lpType is never checked, so a non-string value is turned into text
 				// anyway.
-				return AgeBuffer.ToString();
+				return valueBuffer.ToString();
 			} finally{
 				// Closes only a handle that was really opened, including when a return inside the
 				// try runs first.
