@@ -54,8 +54,8 @@ namespace Zaltenor.Toys{
       long res = (uint)findData.nFileSizeLow;
       // Example: high 1 and low 0 give 4294967296 bytes.
       if (findData.nFileSizeHigh > 0){
-        long low = findData.nFileSizeHigh;
-        res |= (low << 32);
+        long high = findData.nFileSizeHigh;
+        res |= (high << 32);
       }
       return res;
     }
