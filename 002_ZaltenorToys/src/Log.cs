@@ -21,12 +21,10 @@ namespace Zaltenor.Toys{
     private bool   bounds;
     private string name;
     
-    private string CorrectMessagePreffix(string b)
+    private string CorrectMessagePreffix(string message)
     {
-	    string returnValue;
 	    // Every message is prefixed with the logger name.
-	    returnValue = name + bl.bo.BO() + b;
-	    return returnValue;
+	    return name + bl.bo.BO() + message;
     }
 
 
