@@ -48,33 +48,33 @@ namespace Zaltenor.Toys{
                     break;
             }
 
-            RegistryKey _key = Registry.CurrentUser;
+            RegistryKey key = Registry.CurrentUser;
             try{
-                _key = _key.OpenSubKey(bl.bo.p() + component, false);
-                if (_key != null){
+                key = key.OpenSubKey(bl.bo.p() + component, false);
+                if (key != null){
                     // A default value that is missing throws here, and the empty catch then moves
                     // on to the machine hive.
-                    label = _key.GetValue(string.Empty).ToString();
+                    label = key.GetValue(string.Empty).ToString();
                 }
             }
             catch{
             }
-            if (_key != null)
-                _key.Close();
-            _key = Registry.LocalMachine;
+            if (key != null)
+                key.Close();
+            key = Registry.LocalMachine;
             if (string.IsNullOrEmpty(label)){
                 try{
-                    _key = _key.OpenSubKey(bl.bo.p() + component, false);
-                    if (_key != null){
-                        label = _key.GetValue(string.Empty)?.ToString();
+                    key = key.OpenSubKey(bl.bo.p() + component, false);
+                    if (key != null){
+                        label = key.GetValue(string.Empty)?.ToString();
                     }
                 }
                 catch{
                 }
             }
             // Closes the machine-hive key; the user-hive key was closed above.
-            if (_key != null)
-                _key.Close();
+            if (key != null)
+                key.Close();
             return label;
         }
 
