@@ -182,8 +182,8 @@ namespace Zaltenor.Toys
             get
             {
                 System.Text.StringBuilder p = new System.Text.StringBuilder(MAX_PATH);
-                int pi;
-                _Link.GetIconLocation(p, p.Capacity, out pi);
+                int iconIndex;
+                _Link.GetIconLocation(p, p.Capacity, out iconIndex);
                 return p.ToString();
             }
         }
@@ -201,9 +201,9 @@ namespace Zaltenor.Toys
             get
             {
                 System.Text.StringBuilder p = new System.Text.StringBuilder(MAX_PATH);
-                int pi;
-                _Link.GetIconLocation(p, p.Capacity, out pi);
-                return pi;
+                int iconIndex;
+                _Link.GetIconLocation(p, p.Capacity, out iconIndex);
+                return iconIndex;
             }
         }
 
