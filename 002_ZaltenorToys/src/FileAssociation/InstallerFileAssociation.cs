@@ -115,12 +115,12 @@ namespace Zaltenor.Toys.FileAssociation
                             app = parent.CreateSubKey("open");
                     if (app != null)
                     {
-                        Assembly ass = Assembly.GetEntryAssembly();
-                        string location = ass.Location;
+                        Assembly entryAssembly = Assembly.GetEntryAssembly();
+                        string location = entryAssembly.Location;
                         // Quotes both the executable path and %1 so paths with spaces reach the
                         // program as one argument each, e.g. "C:\My Tools\app.exe" "C:\a b.txt".
-                        string assValue = "\"" + location + "\" \"%1\"";
-                        app.SetValue(String.Empty, assValue);
+                        string command = "\"" + location + "\" \"%1\"";
+                        app.SetValue(String.Empty, command);
                         app.Close();
                     }
                 }
@@ -166,10 +166,10 @@ namespace Zaltenor.Toys.FileAssociation
                     }
                     if (progIDKey != null)
                     {
-                        Assembly ass = Assembly.GetEntryAssembly();
-                        string location = ass.Location;
-                        string assValue = "\"" + location + "\" \"%1\"";
-                        progIDKey.SetValue(String.Empty, assValue, RegistryValueKind.ExpandString);
+                        Assembly entryAssembly = Assembly.GetEntryAssembly();
+                        string location = entryAssembly.Location;
+                        string command = "\"" + location + "\" \"%1\"";
+                        progIDKey.SetValue(String.Empty, command, RegistryValueKind.ExpandString);
                         res = true;
                         progIDKey.Close();
                     }
