@@ -108,11 +108,11 @@ namespace Zaltenor.Toys.FileAssociation
         {
             if (null != _AppAssociation)
             {
-                string DefaultProgId = string.Empty;
+                string appRegistryName = string.Empty;
                 try
                 {
-                    DefaultProgId = _ConvertProgIdToRegistredApp(progid);
-                    _AppAssociation.SetAppAsDefault(DefaultProgId, extension, ASSOCIATIONTYPE.AT_FILEEXTENSION);
+                    appRegistryName = _ConvertProgIdToRegistredApp(progid);
+                    _AppAssociation.SetAppAsDefault(appRegistryName, extension, ASSOCIATIONTYPE.AT_FILEEXTENSION);
                 }
                 catch(Exception ex)
                 {
