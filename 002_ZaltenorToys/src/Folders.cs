@@ -131,8 +131,8 @@ namespace Zaltenor.Toys
 			char[] invalidCharsForFileName = Path.GetInvalidFileNameChars();
 			List<char> list = new List<char>(invalidCharsForFileName);
 			list.AddRange(new char[] { ':', '*', '?', '/', '\\', });
-			char[] array = list.ToArray();
-			return _NormalizeFilePath(filename, array);
+			char[] forbiddenChars = list.ToArray();
+			return _NormalizeFilePath(filename, forbiddenChars);
 		}
 		public static string NormalizePath(string path)
 		{
@@ -140,29 +140,29 @@ namespace Zaltenor.Toys
 			List<char> list = new List<char>(invalidCharsForPath);
 			// ':' and '\\' are kept here so drive letters and separators survive.
 			list.AddRange(new char[] { '*', '?', '/' });
-			char[] array = list.ToArray();
-			return _NormalizeFilePath(path, array);
+			char[] forbiddenChars = list.ToArray();
+			return _NormalizeFilePath(path, forbiddenChars);
 		}
-		private static string _NormalizeFilePath(string src, char[] array)
+		private static string _NormalizeFilePath(string src, char[] forbiddenChars)
 		{
 			string dst = String.Empty;
 			foreach (char c in src)
 			{
-				string tmp = null;
-				foreach (char a in array)
+				string escaped = null;
+				foreach (char a in forbiddenChars)
 				{
 					if (c == a)
 					{
 						// A forbidden character becomes '%' plus two hex digits of its code, for
 						// example ':' becomes "%3A".
-						tmp = "%" + ((int)c).ToString("X2");
+						escaped = "%" + ((int)c).ToString("X2");
 						break;
 					}
 				}
-				if (tmp == null)
+				if (escaped == null)
 					dst += c;
 				else
-					dst += tmp;
+					dst += escaped;
 			}
 			return dst;
 		}
