@@ -108,9 +108,9 @@ namespace Zaltenor.Toys
 				// If the file is missing, the culture stays switched and false is returned.
 				if (-1 < idx)
 				{
-					IDictionary<string, string> s = LoadSource(path);
-					SetItems(s);
-					bSucceeded = (s.Count > 0);
+					IDictionary<string, string> items = LoadSource(path);
+					SetItems(items);
+					bSucceeded = (items.Count > 0);
 				}
 			}
 			catch (Exception ex)
