@@ -200,13 +200,13 @@ namespace Zaltenor.SmartFormats
 		
         public void Resize(int destWidth, int destHeight)
 		{
-			Bitmap npbp = new Bitmap(destWidth, destHeight);
-            Graphics gr = Graphics.FromImage(npbp);
+			Bitmap newBitmap = new Bitmap(destWidth, destHeight);
+            Graphics gr = Graphics.FromImage(newBitmap);
             gr.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             gr.DrawImage(Image, 0, 0, destWidth, destHeight);
             gr.Dispose();
             Image.Dispose();
-            Image = npbp;
+            Image = newBitmap;
 		}
         #endregion
 	}
@@ -281,20 +281,20 @@ namespace Zaltenor.SmartFormats
         public static void Save(Metafile metafile, string pathToSave)
         {
             IntPtr hMetafile = metafile.GetHenhmetafile();
-            uint metafileBitsPosition = Win32NativeMethods.GetEnhMetaFileBits(hMetafile, 0, null);
-            byte[] metafileBitsBuffer = new byte[metafileBitsPosition];
-            Win32NativeMethods.GetEnhMetaFileBits(hMetafile, metafileBitsPosition, metafileBitsBuffer);
+            uint metafileBitsSize = Win32NativeMethods.GetEnhMetaFileBits(hMetafile, 0, null);
+            byte[] metafileBitsBuffer = new byte[metafileBitsSize];
+            Win32NativeMethods.GetEnhMetaFileBits(hMetafile, metafileBitsSize, metafileBitsBuffer);
             Win32NativeMethods.DeleteEnhMetaFile(hMetafile);
             System.IO.FileStream output = new System.IO.FileStream(pathToSave, System.IO.FileMode.Create);
-            output.Write(metafileBitsBuffer, 0, (int)metafileBitsPosition);
+            output.Write(metafileBitsBuffer, 0, (int)metafileBitsSize);
             output.Flush();
             output.Dispose();
         }
 
         public static void ConvertToEMF(string Address, string FileName, out Int64 hMetaFile, int sizeX, int sizeY, out int resX, out int resY)
         {
-            BComLib.HTMLConverterClass gg = new BComLib.HTMLConverterClass();
-            gg.ConvertToEMF(Address, FileName, out hMetaFile, sizeX, sizeY, out resX, out resY);
+            BComLib.HTMLConverterClass converter = new BComLib.HTMLConverterClass();
+            converter.ConvertToEMF(Address, FileName, out hMetaFile, sizeX, sizeY, out resX, out resY);
         }
     }
 }
