@@ -552,8 +552,8 @@ namespace Zaltenor.SmartFormats
                 this.RegisterAgent(new UniAgent<Gzip>("wmf", "wmz"));
                 this.RegisterAgent(new UniAgent<Gzip>("emf", "emz"));
                 //HTML <-> EMF
-                this.RegisterAgent(new UniAgent<Html2Emf>("html", "emf", 3));
-                this.RegisterAgent(new UniAgent<Html2Emf>("mht", "emf", 3));
+                this.RegisterAgent(new UniAgent<Html2Emf>("html", "emf", (int)ConversionWeights.DOCUMENT_TO_VECTOR));
+                this.RegisterAgent(new UniAgent<Html2Emf>("mht", "emf", (int)ConversionWeights.DOCUMENT_TO_VECTOR));
             }
 
             #region <<<<<<<<<<<<<<<<<<<<<<<< Image2Pdf Agents >>>>>>>>>>>>>>>>>>>>>>>>>>>>>>
@@ -573,7 +573,7 @@ namespace Zaltenor.SmartFormats
 
             if (!OnlineViewerSupport)
             {
-                this.RegisterAgent(new UniAgent<Html2Txt>("html", "txt", 3));
+                this.RegisterAgent(new UniAgent<Html2Txt>("html", "txt", (int)ConversionWeights.DOCUMENT_TO_TEXT));
                 this.RegisterAgent(new Pdf2TxtAgent());
                 try
                 {

@@ -30,7 +30,7 @@ namespace Zaltenor.SmartFormats.Agents
         /// </summary>
         public override int Weight
         {
-            get { return 5; }
+            get { return (int)ConversionWeights.VECTOR_TO_RASTER; }
         }
 
         public override IConverter Create()

@@ -31,7 +31,7 @@ namespace Zaltenor.SmartFormats.Agents
         {
             get
             {
-                return 3;
+                return (int)ConversionWeights.DOCUMENT_TO_VECTOR;
             }
         }
 

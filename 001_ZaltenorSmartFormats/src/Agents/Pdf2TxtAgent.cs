@@ -39,7 +39,7 @@ namespace Zaltenor.SmartFormats.Agents
     {
       get
       {
-        return 3;
+        return (int)ConversionWeights.DOCUMENT_TO_TEXT;
       }
     }
 

@@ -84,13 +84,13 @@ namespace Zaltenor.SmartFormats.Agents
             {
                 if (ImageFormat.Jpeg == _out_format)
                 {
-                    return 2;
+                    return (int)ConversionWeights.RASTER_TO_JPG;
                 }
                 else if (ImageFormat.Icon == _in_format)
                 {
-                    return (ImageFormat.Png == _out_format) ? 0 : 1;
+                    return (ImageFormat.Png == _out_format) ? (int)ConversionWeights.LOSSLESS : (int)ConversionWeights.LOST_TRASPARENT;
                 }
-                return 0;
+                return (int)ConversionWeights.LOSSLESS;
             }
         }
         #endregion

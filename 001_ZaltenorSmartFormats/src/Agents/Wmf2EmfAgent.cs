@@ -30,7 +30,7 @@ namespace Zaltenor.SmartFormats.Agents
 
         public int Weight
         {
-            get { return 0; }
+            get { return (int)ConversionWeights.LOSSLESS; }
         }
 
         #endregion
