@@ -631,8 +631,7 @@ namespace Zaltenor.SmartFormats
         /// <returns>string array of available formats</returns>
         public string[] EnumerateAllMergers()
         {
-            string[] res = new string[] { "txt", "pdf", "png", "jpg", "bmp", "gif", "tif", "html","emf" };
-            return res;
+            return new string[] { "txt", "pdf", "png", "jpg", "bmp", "gif", "tif", "html","emf" };
         }
         /// <summary>
         /// Supported documents types for accumulating
@@ -652,8 +651,7 @@ namespace Zaltenor.SmartFormats
         /// <returns>array of available formats</returns>
         public static string[] EnumerateAllAccumulators()
         {
-            string[] res = new string[] { "pdf" };
-            return res;
+            return new string[] { "pdf" };
         }
         #endregion
         #region DefaultProperties
