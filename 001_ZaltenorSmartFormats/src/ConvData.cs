@@ -27,13 +27,11 @@ namespace Zaltenor.SmartFormats
             // The writer is not disposed, so the memory stream stays open. Encoding.UTF8 writes a
             // byte order mark before the text.
             var ms = new MemoryStream();
-            IConvData ret = null;
             var sw = new StreamWriter(ms, System.Text.Encoding.UTF8);
             sw.Write(s);
             sw.Flush();
             ms.Seek(0, SeekOrigin.Begin);
-            ret = CreateFromStream(ms);
-            return ret;
+            return CreateFromStream(ms);
         }
 
         public static IConvData CreateFromStream(Stream stream)

@@ -42,9 +42,8 @@ namespace Zaltenor.SmartFormats
                     _doc.Close();
                     _doc = null;
                     ms.Position = 0;
-                    Document res = Factory.CreateNewDocumentPDF(ms);
-                    _doc = res;
-                    return res;
+                    _doc = Factory.CreateNewDocumentPDF(ms);
+                    return _doc;
                 }
                 return null;
             }
