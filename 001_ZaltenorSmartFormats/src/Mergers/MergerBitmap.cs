@@ -41,7 +41,6 @@ namespace Zaltenor.SmartFormats.Mergers
 		/// <returns></returns>
 		public override IConvData Merge(IConvData doc1, IConvData doc2)
 		{
-			IConvData ret = null;
 			ImageProcessor img1 = ImageProcessor.LoadFromImage(doc1);
 			ImageProcessor img2 = ImageProcessor.LoadFromImage(doc2);
 
@@ -79,8 +78,7 @@ namespace Zaltenor.SmartFormats.Mergers
 			//save to stream and return ConvData
 			MemoryStream st = new MemoryStream();
 			_imgprc.Save(st);
-			ret = ConvData.CreateFromStream(st);
-			return ret;
+			return ConvData.CreateFromStream(st);
 		}
 
 		/// <summary>

@@ -31,8 +31,6 @@ namespace Zaltenor.SmartFormats.Mergers
 		/// </summary>
 		public override IConvData Merge(IConvData doc1, IConvData doc2)
 		{
-			IConvData merged = null;
-
 			//load
 			mshtml.IHTMLDocument2 h1 = Load(doc1);
 			mshtml.IHTMLDocument2 h2 = Load(doc2);
@@ -48,8 +46,7 @@ namespace Zaltenor.SmartFormats.Mergers
 			h1.close();
 			h2 = null;
 			h1 = null;
-			merged = ConvData.CreateFromStream(ms);
-			return merged;
+			return ConvData.CreateFromStream(ms);
 		}
 		#endregion IMerger Member
 
@@ -89,10 +86,8 @@ namespace Zaltenor.SmartFormats.Mergers
 
 		public static mshtml.IHTMLDocument2 Load(IConvData data)
 		{
-			mshtml.IHTMLDocument2 doc = null;
 			string html = LoadToString(data);
-				doc = HtmlFromString(html);
-			return doc;
+			return HtmlFromString(html);
 		}
 
 		public static string GetValidURLForFile(string htmlFile)

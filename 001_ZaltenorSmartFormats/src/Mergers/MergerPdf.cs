@@ -46,8 +46,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				else
 				{
 					File.Delete(tmpDocPath);
-					IConvData dd = ConvData.CreateFromFile(destPath3);
-					return dd;
+					return ConvData.CreateFromFile(destPath3);
 				}
 			}
 			else if ((doc1.Status & ConvDataState.Stream) != 0 && (doc2.Status & ConvDataState.File) != 0)
@@ -69,8 +68,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				else
 				{
 					File.Delete(tmpDocPath);
-					IConvData dd = ConvData.CreateFromFile(destPath3);
-					return dd;
+					return ConvData.CreateFromFile(destPath3);
 				}
 			}
 			else if ((doc1.Status & ConvDataState.File) != 0 && (doc2.Status & ConvDataState.Stream) != 0)
@@ -92,8 +90,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				}
 				else
 				{
-					IConvData dd = ConvData.CreateFromFile(destPath3);
-					return dd;
+					return ConvData.CreateFromFile(destPath3);
 				}
 			}
 			else if (doc1.Status == ConvDataState.File && doc2.Status == ConvDataState.File)
@@ -112,8 +109,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				}
 				else
 				{
-					IConvData dd = ConvData.CreateFromFile(destPath3);
-					return dd;
+					return ConvData.CreateFromFile(destPath3);
 				}
 			}
 			return null;

@@ -15,7 +15,6 @@ namespace Zaltenor.SmartFormats.Mergers
 		/// </summary>
 		public override IConvData Merge(IConvData doc1, IConvData doc2)
 		{
-			IConvData ret = null;
 			MemoryStream str = new MemoryStream();
 			// Input and output both use the system ANSI code page, so text outside it may not
 			// round-trip.
@@ -52,8 +51,7 @@ namespace Zaltenor.SmartFormats.Mergers
 			writer.Flush();
 			// The writer is flushed but left open, because closing it would also close the memory
 			// stream being returned.
-			ret = ConvData.CreateFromStream(str);
-			return ret;
+			return ConvData.CreateFromStream(str);
 		}
 	}
 }
