@@ -193,7 +193,7 @@ namespace Zaltenor.SmartFormats.Mergers
 					{
 						// Alpha is forced to 255 because a six-digit hex value leaves the alpha
 						// byte at zero.
-						clr = System.Drawing.Color.FromArgb((int)255, Color.FromArgb(colorValue));
+						clr = System.Drawing.Color.FromArgb(255, Color.FromArgb(colorValue));
 					}else // wrong color string
 					{
 						// Any text that is neither a known colour name nor hex falls back to
