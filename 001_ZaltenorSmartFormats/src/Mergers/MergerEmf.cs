@@ -46,14 +46,14 @@ namespace Zaltenor.SmartFormats.Mergers
 
             // The screen reference DC sets the resolution of the new metafile. It is released as
             // soon as the metafile exists.
-            Graphics gg = Graphics.FromHwndInternal(IntPtr.Zero);
-            IntPtr hDC = gg.GetHdc();
+            Graphics screenGraphics = Graphics.FromHwndInternal(IntPtr.Zero);
+            IntPtr hDC = screenGraphics.GetHdc();
             MemoryStream ms = new MemoryStream();
             Metafile mf = new Metafile(ms, hDC, rf,
                                        MetafileFrameUnit.Pixel, 
                                        EmfType.EmfOnly);
-            gg.ReleaseHdc();
-            gg.Dispose();
+            screenGraphics.ReleaseHdc();
+            screenGraphics.Dispose();
 
             Graphics grp = Graphics.FromImage(mf);
             mf.GetMetafileHeader();
