@@ -12,8 +12,7 @@ namespace Zaltenor.SmartFormats.Agents
 
         public virtual IConverter Create()
         {
-            T ret = new T();
-            return ret;
+            return new T();
         }
 
         public UniAgent(string from, string to)
