@@ -32,7 +32,7 @@ namespace Zaltenor.SmartFormats
         private static byte[] StringToByteArray(string data)
         {
             List<byte> vec = new List<byte>();
-            bool isValid = false;
+            bool highNibbleSet = false;
             int h = 0;
             char ch;
             int current_int;
@@ -57,16 +57,16 @@ namespace Zaltenor.SmartFormats
 
                 // The first digit of each pair sets the high nibble; the second ORs in the low
                 // nibble and emits the byte.
-                if (isValid)
+                if (highNibbleSet)
                 {
                     h |= current_int;
                     vec.Add((byte)h);
-                    isValid = false;
+                    highNibbleSet = false;
                 }
                 else
                 {
                     h = current_int << 4;
-                    isValid = true;
+                    highNibbleSet = true;
                 }
             }
 
