@@ -230,8 +230,7 @@ namespace Zaltenor.SmartFormats
             }
             using(ico)
             {
-                Bitmap bp = ico.ToBitmap();
-                Image = bp;
+                Image = ico.ToBitmap();
             }
 		}
 	}
