@@ -41,7 +41,6 @@ namespace Zaltenor.SmartFormats.Mergers
 		/// <returns></returns>
 		public override IConvData Merge(IConvData doc1, IConvData doc2)
 		{
-			IConvData ret = null;
 			ImageProcessor img1 = ImageProcessor.LoadFromImage(doc1);
 			ImageProcessor img2 = ImageProcessor.LoadFromImage(doc2);
 
@@ -79,8 +78,7 @@ namespace Zaltenor.SmartFormats.Mergers
 			//save to stream and return ConvData
 			MemoryStream st = new MemoryStream();
 			_imgprc.Save(st);
-			ret = ConvData.CreateFromStream(st);
-			return ret;
+			return ConvData.CreateFromStream(st);
 		}
 
 		/// <summary>
@@ -195,7 +193,7 @@ namespace Zaltenor.SmartFormats.Mergers
 					{
 						// Alpha is forced to 255 because a six-digit hex value leaves the alpha
 						// byte at zero.
-						clr = System.Drawing.Color.FromArgb((int)255, Color.FromArgb(colorValue));
+						clr = System.Drawing.Color.FromArgb(255, Color.FromArgb(colorValue));
 					}else // wrong color string
 					{
 						// Any text that is neither a known colour name nor hex falls back to
