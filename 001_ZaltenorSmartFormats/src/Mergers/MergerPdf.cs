@@ -30,8 +30,8 @@ namespace Zaltenor.SmartFormats.Mergers
 				DebenuPDFLibraryDLL0914.PDFLibrary qp = Converters.PdfHelper.QuickPDF;
 				// The output name has no .pdf extension; the output and a temporary copy returned
 				// on failure stay in TmpFolder as the result's file, the other copies are deleted.
-				string destPath3 = Path.Combine(TmpFolder, Path.GetRandomFileName());
-				int iRetVal = qp.MergeFiles(tmpDocPath, tmpDocPath2, destPath3);
+				string destPath = Path.Combine(TmpFolder, Path.GetRandomFileName());
+				int iRetVal = qp.MergeFiles(tmpDocPath, tmpDocPath2, destPath);
 				File.Delete(tmpDocPath2);
 				bool fail = iRetVal == 0;
 				if (fail)
@@ -46,7 +46,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				else
 				{
 					File.Delete(tmpDocPath);
-					return ConvData.CreateFromFile(destPath3);
+					return ConvData.CreateFromFile(destPath);
 				}
 			}
 			else if ((doc1.Status & ConvDataState.Stream) != 0 && (doc2.Status & ConvDataState.File) != 0)
@@ -55,8 +55,8 @@ namespace Zaltenor.SmartFormats.Mergers
 				doc1.Save(tmpDocPath);
 
 				DebenuPDFLibraryDLL0914.PDFLibrary qp = Converters.PdfHelper.QuickPDF;
-				string destPath3 = Path.Combine(TmpFolder, Path.GetRandomFileName());
-				int iRetVal = qp.MergeFiles(tmpDocPath, doc2.FileName, destPath3);
+				string destPath = Path.Combine(TmpFolder, Path.GetRandomFileName());
+				int iRetVal = qp.MergeFiles(tmpDocPath, doc2.FileName, destPath);
 				bool fail = iRetVal == 0;
 				if (fail)
 				{
@@ -68,7 +68,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				else
 				{
 					File.Delete(tmpDocPath);
-					return ConvData.CreateFromFile(destPath3);
+					return ConvData.CreateFromFile(destPath);
 				}
 			}
 			else if ((doc1.Status & ConvDataState.File) != 0 && (doc2.Status & ConvDataState.Stream) != 0)
@@ -77,8 +77,8 @@ namespace Zaltenor.SmartFormats.Mergers
 				doc2.Save(tmpDocPath2);
 
 				DebenuPDFLibraryDLL0914.PDFLibrary qp = Converters.PdfHelper.QuickPDF;
-				string destPath3 = Path.Combine(TmpFolder, Path.GetRandomFileName());
-				int iRetVal = qp.MergeFiles(doc1.FileName, tmpDocPath2, destPath3);
+				string destPath = Path.Combine(TmpFolder, Path.GetRandomFileName());
+				int iRetVal = qp.MergeFiles(doc1.FileName, tmpDocPath2, destPath);
 				File.Delete(tmpDocPath2);
 				bool fail = iRetVal == 0;
 				if (fail)
@@ -90,15 +90,15 @@ namespace Zaltenor.SmartFormats.Mergers
 				}
 				else
 				{
-					return ConvData.CreateFromFile(destPath3);
+					return ConvData.CreateFromFile(destPath);
 				}
 			}
 			else if (doc1.Status == ConvDataState.File && doc2.Status == ConvDataState.File)
 			{
 
 				DebenuPDFLibraryDLL0914.PDFLibrary qp = Converters.PdfHelper.QuickPDF;
-				string destPath3 = Path.Combine(TmpFolder, Path.GetRandomFileName());
-				int iRetVal = qp.MergeFiles(doc1.FileName, doc2.FileName, destPath3);
+				string destPath = Path.Combine(TmpFolder, Path.GetRandomFileName());
+				int iRetVal = qp.MergeFiles(doc1.FileName, doc2.FileName, destPath);
 				bool fail = iRetVal == 0;
 				if (fail)
 				{
@@ -109,7 +109,7 @@ namespace Zaltenor.SmartFormats.Mergers
 				}
 				else
 				{
-					return ConvData.CreateFromFile(destPath3);
+					return ConvData.CreateFromFile(destPath);
 				}
 			}
 			return null;
