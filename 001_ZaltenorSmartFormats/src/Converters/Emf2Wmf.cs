@@ -39,9 +39,9 @@ namespace Zaltenor.SmartFormats.Converters {
 			try {
 				// A first call with a zero size and null buffer returns the size needed; the
 				// second call fills a buffer of that size.
-				uint cbBuffer = Win32NativeMethods.GdipEmfToWmfBits(henhmetafile, 0, null, 8, Win32NativeMethods.EmfToWmfBitsFlags.EmfToWmfBitsFlagsIncludePlaceable);
+				uint cbBuffer = Win32NativeMethods.GdipEmfToWmfBits(henhmetafile, 0, null, Win32NativeMethods.MM_ANISOTROPIC, Win32NativeMethods.EmfToWmfBitsFlags.EmfToWmfBitsFlagsIncludePlaceable);
 				byte[] data = new byte[cbBuffer];
-				uint rc = Win32NativeMethods.GdipEmfToWmfBits(henhmetafile, cbBuffer, data, 8, Win32NativeMethods.EmfToWmfBitsFlags.EmfToWmfBitsFlagsIncludePlaceable);
+				uint rc = Win32NativeMethods.GdipEmfToWmfBits(henhmetafile, cbBuffer, data, Win32NativeMethods.MM_ANISOTROPIC, Win32NativeMethods.EmfToWmfBitsFlags.EmfToWmfBitsFlagsIncludePlaceable);
 				if( rc > 0) {
 					System.IO.MemoryStream input = new MemoryStream(data);
 					input.Write(data, 0, (int)cbBuffer);
