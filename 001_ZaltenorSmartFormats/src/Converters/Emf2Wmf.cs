@@ -23,8 +23,8 @@ namespace Zaltenor.SmartFormats.Converters {
 			//save in wmf
 			Stream stream = null;
 			// The using block disposes the source metafile once the WMF bytes are produced.
-			using(Metafile wmf = img){
-				stream = MetafileToWmfBits(wmf);
+			using(Metafile emf = img){
+				stream = MetafileToWmfBits(emf);
 
 				//save result data
 				ret = ConvData.CreateFromStream(stream);
@@ -43,9 +43,9 @@ namespace Zaltenor.SmartFormats.Converters {
 				byte[] data = new byte[cbBuffer];
 				uint rc = Win32NativeMethods.GdipEmfToWmfBits(henhmetafile, cbBuffer, data, Win32NativeMethods.MM_ANISOTROPIC, Win32NativeMethods.EmfToWmfBitsFlags.EmfToWmfBitsFlagsIncludePlaceable);
 				if( rc > 0) {
-					System.IO.MemoryStream input = new MemoryStream(data);
-					input.Write(data, 0, (int)cbBuffer);
-					stream = input;
+					System.IO.MemoryStream output = new MemoryStream(data);
+					output.Write(data, 0, (int)cbBuffer);
+					stream = output;
 				}
 			} finally {
 				// GetHenhmetafile hands over the handle, so it is deleted here even when
