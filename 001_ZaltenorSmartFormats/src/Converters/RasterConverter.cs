@@ -66,7 +66,7 @@ namespace Zaltenor.SmartFormats.Converters
             {
                 properties.Add(
                     "Quality",
-                    new Property(90, Localizer.Desc_Quality)
+                    new Property(ImageProcessor.defaultjpegQuality, Localizer.Desc_Quality)
                 );
             }
             
