@@ -138,11 +138,11 @@ namespace Zaltenor.SmartFormats.Converters
         {
             float rate;
             string value;
-            float val_def;
+            float ratio;
             int val_int;
-            float val10;
+            float widthRatio;
             int iwidth, iheight, new_iwidth, new_iheight;
-            int val;
+            int quality;
 
             if (!String.IsNullOrEmpty(this.Properties["Scale"].Value) && Properties["Scale"].Dirty)
             {
@@ -169,22 +169,22 @@ namespace Zaltenor.SmartFormats.Converters
                     // Each side's ratio is target over current, and the smaller one wins. An
                     // 800x600 image with Height 300 and Width 600 gives min(0.5, 0.75) = 0.5, so
                     // the result is 400x300. A side that is not given does not count.
-                    val_def = float.MaxValue;
+                    ratio = float.MaxValue;
                     val_int = 0;
                     if (int.TryParse(Properties["Height"].Value, out val_int))
                     {
-                        val_def = (float)val_int / (float)this.ImageProcessor.Image.Height;
+                        ratio = (float)val_int / (float)this.ImageProcessor.Image.Height;
                     }
                     val_int = 0;
                     if (int.TryParse(Properties["Width"].Value, out val_int))
                     {
-                        val10 = (float)val_int / (float)this.ImageProcessor.Image.Width;
-                        val_def = Math.Min(val_def, val10);
+                        widthRatio = (float)val_int / (float)this.ImageProcessor.Image.Width;
+                        ratio = Math.Min(ratio, widthRatio);
                     }
 
-                    if (val_def != 1 && val_def != float.MaxValue)
+                    if (ratio != 1 && ratio != float.MaxValue)
                     {
-                        this.ImageProcessor.Resize(val_def);
+                        this.ImageProcessor.Resize(ratio);
                     }
                 }
                 else
@@ -216,9 +216,9 @@ namespace Zaltenor.SmartFormats.Converters
             value = Properties["Quality"].Value;
             if (!String.IsNullOrEmpty(value))
             {
-                if (int.TryParse(value, out val))
+                if (int.TryParse(value, out quality))
                 {
-                   this.ImageProcessor.JpegQuality = val;
+                   this.ImageProcessor.JpegQuality = quality;
                 }
             }
 
