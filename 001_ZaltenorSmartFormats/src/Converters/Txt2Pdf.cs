@@ -36,7 +36,7 @@ namespace Zaltenor.SmartFormats.Converters
             {
                 // Call AddFont method to get the embedded font
                 PdfFont pdfFont = document.AddFont(font);
-                float floatInBench = 10;
+                float top = 10;
 
                 string txt = sr.ReadToEnd();
                 float margin = 57.600002f;
@@ -44,17 +44,17 @@ namespace Zaltenor.SmartFormats.Converters
                 // Empty text becomes a single newline so the page still receives a text element.
                 if (String.IsNullOrEmpty(txt))
                 {
-                    textElement = new TextElement(margin, floatInBench, "\n", pdfFont);
+                    textElement = new TextElement(margin, top, "\n", pdfFont);
                 }
                 else
                 {
-                    textElement = new TextElement(margin, floatInBench, txt, pdfFont);
+                    textElement = new TextElement(margin, top, txt, pdfFont);
                 }
                 // Text that does not fit continues onto new pages, starting from the last existing
                 // page.
                 AddElementResult res = document.Pages[document.Pages.Count - 1].AddElement(textElement);
                 
-                floatInBench = res.EndPageBounds.Bottom + 10;
+                top = res.EndPageBounds.Bottom + 10;
                 sr.Close();
             }
         }
