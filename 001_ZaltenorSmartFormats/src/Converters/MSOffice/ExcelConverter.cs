@@ -51,15 +51,15 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
 
                 // The names are upper-cased, so Letter is looked up as "LETTER". If it is not found
                 // in the list, the first entry becomes the default.
-                int pageSizeDefident = pageSizes.IndexOf("LETTER");
-                if (pageSizeDefident == -1)
+                int defaultPageSize = pageSizes.IndexOf("LETTER");
+                if (defaultPageSize == -1)
                 {
-                    pageSizeDefident = 0;
+                    defaultPageSize = 0;
                 }
                 Properties.Add(
                     "Pagesize",
                     new Property(
-                        pageSizeDefident,
+                        defaultPageSize,
                         pageSizes.ToArray(),
                         Localizer.Desc_Pagesize
                     )
@@ -228,17 +228,17 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
             value = Properties["Pagesize"].Value;
             if (!string.IsNullOrEmpty(value)) 
             {
-                Type enm = typeof(Microsoft.Office.Interop.Excel.XlPaperSize);
+                Type paperSizeEnum = typeof(Microsoft.Office.Interop.Excel.XlPaperSize);
                 try {
                     // The parse ignores case, so the upper-cased "A4" maps back to xlPaperA4. An
                     // unknown name throws and the method returns false.
-                    Microsoft.Office.Interop.Excel.XlPaperSize sz = 
+                    Microsoft.Office.Interop.Excel.XlPaperSize paperSize = 
                         (Microsoft.Office.Interop.Excel.XlPaperSize) Enum.Parse(
-                            enm, "xlPaper" + value, true);
+                            paperSizeEnum, "xlPaper" + value, true);
 
                     foreach (Microsoft.Office.Interop.Excel.Worksheet wsh in workBook.Worksheets)
                     {                       
-                        wsh.PageSetup.PaperSize = sz;
+                        wsh.PageSetup.PaperSize = paperSize;
                     }
                 } catch {
                     return false;       
@@ -247,7 +247,7 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
 
             // Any value other than "landscape" (any case) gives portrait, and the orientation is
             // written to every sheet even when the property is unset.
-            Microsoft.Office.Interop.Excel.XlPageOrientation wo = 
+            Microsoft.Office.Interop.Excel.XlPageOrientation orientation = 
                 Microsoft.Office.Interop.Excel.XlPageOrientation.xlPortrait;
 
             value = Properties["Orientation"].Value;
@@ -255,7 +255,7 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
             {
                 if (value.ToLower() == "landscape")
                 {
-                    wo = Microsoft.Office.Interop.Excel.XlPageOrientation.xlLandscape;
+                    orientation = Microsoft.Office.Interop.Excel.XlPageOrientation.xlLandscape;
                 }
             }
 
@@ -263,7 +263,7 @@ namespace Zaltenor.SmartFormats.Converters.MSOffice
             {
                 foreach (Microsoft.Office.Interop.Excel.Worksheet wsh in workBook.Worksheets)
                 {
-                    wsh.PageSetup.Orientation = wo;
+                    wsh.PageSetup.Orientation = orientation;
                 }
             }
             catch
