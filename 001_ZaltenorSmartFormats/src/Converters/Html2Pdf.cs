@@ -97,11 +97,11 @@ namespace Zaltenor.SmartFormats.Converters
                 options.PdfStandardSubset = PdfStandardSubset.PdfA;
             }
 
-            float mar = 14.400001f;
+            float margin = 14.400001f;
             options.LeftMargin = 0;
-            options.RightMargin = mar;
-            options.TopMargin = mar;
-            options.BottomMargin = mar;
+            options.RightMargin = margin;
+            options.TopMargin = margin;
+            options.BottomMargin = margin;
         }
 
         /// <summary>

@@ -76,8 +76,8 @@ namespace Zaltenor.SmartFormats.Converters
         static internal void FillDefaultProperties(PropertyStorage properties)
         {
             //initialize page size property
-            Type tee = typeof(PdfPageSize);
-            FieldInfo[] fis = tee.GetFields();
+            Type pageSizeType = typeof(PdfPageSize);
+            FieldInfo[] fis = pageSizeType.GetFields();
             List<string> pageSizes = new List<string>(fis.Length);
             foreach (FieldInfo item in fis)
             {
@@ -157,8 +157,8 @@ namespace Zaltenor.SmartFormats.Converters
 
             // 14.4 points is a fifth of an inch at 72 points per inch. The first margin is zero
             // and the other three use this value.
-            float mar = 14.400001f;
-            EvoPdf.Margins margins = new EvoPdf.Margins(0, mar, mar, mar);
+            float margin = 14.400001f;
+            EvoPdf.Margins margins = new EvoPdf.Margins(0, margin, margin, margin);
             
             // The document margins and the first page share the same values. The page is created
             // here, so this must run before any content is added.
