@@ -56,8 +56,7 @@ namespace Zaltenor.SmartFormats.Converters
             if (success)
             {
                 // The document is not closed on this path; the returned data object takes it over.
-                IConvData result = PdfHelper.CreateDataFromDocument(document);
-                return result;
+                return PdfHelper.CreateDataFromDocument(document);
             }
             
             document.Close();
