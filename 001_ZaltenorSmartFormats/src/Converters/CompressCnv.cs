@@ -88,38 +88,38 @@ namespace Zaltenor.SmartFormats.Converters
         /// </summary>
         private void Tune(XceedZipLib.XceedZip zip)
         {
-            string z;
+            string value;
 
-            z = Properties["ZipLevel"].Value;
-            if (!String.IsNullOrEmpty(z))
+            value = Properties["ZipLevel"].Value;
+            if (!String.IsNullOrEmpty(value))
             {
                 try
                 {
                     // The level name gets an "xcl" prefix and is parsed ignoring case. An unknown
                     // name leaves the component's level unchanged.
                     zip.CompressionLevel = (XceedZipLib.xcdCompressionLevel)Enum.Parse(
-                        typeof(XceedZipLib.xcdCompressionLevel), "xcl" + z, true
+                        typeof(XceedZipLib.xcdCompressionLevel), "xcl" + value, true
                     );
                 }
                 catch { }
             }
 
-            z = Properties["ZipPasswd"].Value;
-            if (!String.IsNullOrEmpty(z))
+            value = Properties["ZipPasswd"].Value;
+            if (!String.IsNullOrEmpty(value))
             {
                 // A password is set only when the value is non-empty.
-                zip.EncryptionPassword = z;
+                zip.EncryptionPassword = value;
             }
 
             // A missing or unparsable value becomes false, and the result is always assigned.
-            bool need = false;
+            bool processSubfolders = false;
             try
             {
-                need = Boolean.Parse(Properties["ProcessSubfolders"].Value);
+                processSubfolders = Boolean.Parse(Properties["ProcessSubfolders"].Value);
             }
             catch
             { }
-            zip.ProcessSubfolders = need;
+            zip.ProcessSubfolders = processSubfolders;
         }
     }
 
