@@ -8,7 +8,7 @@ namespace Zaltenor.SmartFormats.Converters
 {
     internal sealed class ConverterChain : IConverter, IDisposable
     {
-        List<IConverter> cnvlist = new List<IConverter>();
+        List<IConverter> converters = new List<IConverter>();
         internal ConverterChain()
         {
         }
@@ -23,7 +23,7 @@ namespace Zaltenor.SmartFormats.Converters
             set
             {
                 this._tempFolder = value;
-                foreach (IConverter c in cnvlist)
+                foreach (IConverter c in converters)
                     c.TempFolder = value;
             }
         }
@@ -41,38 +41,38 @@ namespace Zaltenor.SmartFormats.Converters
         {
             get
             {
-                if (cnvlist.Count > 0)
-                    return cnvlist[cnvlist.Count - 1].Properties;
+                if (converters.Count > 0)
+                    return converters[converters.Count - 1].Properties;
                 return new Toys.PropertyStorage();
             }
             set
             {
-                if (cnvlist.Count > 0)
-                    cnvlist[cnvlist.Count - 1].Properties = value;
+                if (converters.Count > 0)
+                    converters[converters.Count - 1].Properties = value;
             }
         }
 
         public IConvData Convert(IConvData data)
         {
-            if (cnvlist.Count == 1)
-                return cnvlist[0].Convert(data);
+            if (converters.Count == 1)
+                return converters[0].Convert(data);
 
             bool begin = true;
-            foreach (IConverter ic in cnvlist)
+            foreach (IConverter ic in converters)
             {
                 try
                 {
-                    IConvData data1 = ic.Convert(data);
-                    if (data1 != null)
+                    IConvData converted = ic.Convert(data);
+                    if (converted != null)
                     {
-                        data1.BrCumbElem = data.BrCumbElem;
+                        converted.BrCumbElem = data.BrCumbElem;
                         if (!begin)
                         {
                             data.Dispose();
                             data = null;
                         }
                         begin = false;
-                        data = data1;
+                        data = converted;
                     }
                     else
                     {
@@ -100,13 +100,13 @@ namespace Zaltenor.SmartFormats.Converters
         #region IDisposable Members
         public void Dispose()
         {
-            foreach (IConverter ic in cnvlist)
+            foreach (IConverter ic in converters)
                 ic.Dispose();
         }
         #endregion
         internal void AddConverter(IConverter ic)
         {
-            cnvlist.Add(ic);
+            converters.Add(ic);
         }
     }
 }
