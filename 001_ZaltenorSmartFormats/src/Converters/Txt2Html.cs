@@ -22,22 +22,22 @@ namespace Zaltenor.SmartFormats.Converters
 
 				WriteProlog(rw);
 
-				StreamReader fs = null;
+				StreamReader reader = null;
 				if ((data.Status & ConvDataState.Stream) != 0)
 				{
 					// Without a BOM the system ANSI code page is assumed; with one, the BOM
 					// decides the encoding.
-					fs = new StreamReader(data.Stream, System.Text.Encoding.Default, true);
+					reader = new StreamReader(data.Stream, System.Text.Encoding.Default, true);
 				}
 				else
 				{
-					fs = new StreamReader(data.FileName, System.Text.Encoding.Default, true);
+					reader = new StreamReader(data.FileName, System.Text.Encoding.Default, true);
 				}
 
-				using (fs)
+				using (reader)
 				{
 					string line = null;
-					while ((line = fs.ReadLine()) != null)
+					while ((line = reader.ReadLine()) != null)
 					{
 						if (string.IsNullOrEmpty(line))
 						{
@@ -67,7 +67,7 @@ namespace Zaltenor.SmartFormats.Converters
 
 						rw.WriteLine(line);
 					}
-					fs.Close();
+					reader.Close();
 				}
 				WriteEpilog(rw);
 				rw.Flush();
