@@ -88,19 +88,19 @@ namespace Zaltenor.SmartFormats.Converters
                 {
                     try
                     {
-                        string sAssembly;
+                        string dllPath;
 
                         // An IntPtr size of 8 means a 64-bit process, which has to load the 64-bit
                         // native DLL.
                         if (System.IntPtr.Size == 8)
                         {
-                            sAssembly = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibrary64DLL0914.dll");
+                            dllPath = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibrary64DLL0914.dll");
                         }
                         else
                         {
-                            sAssembly = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibraryDLL0914.dll");
+                            dllPath = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibraryDLL0914.dll");
                         }
-                        PDFLibrary m_Pdf = new PDFLibrary(sAssembly);
+                        PDFLibrary m_Pdf = new PDFLibrary(dllPath);
                         int nSuccess = m_Pdf.UnlockKey(@"QUICKPDF_UNLOCK_KEY");
                         // The library is kept only when UnlockKey returns 1.
                         if (nSuccess == 1)
