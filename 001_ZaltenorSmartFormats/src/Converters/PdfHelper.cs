@@ -449,9 +449,7 @@ namespace Zaltenor.SmartFormats.Converters
                     conv.Dispose();
                     conv = null;
                 }
-                IConvData emb = null;
-                if (emb == null)
-                    emb = newPDF;
+                IConvData emb = newPDF;
                 emb.Source = attachment.FileName;
                 // A default PDFConvData is replaced rather than merged into.
                 if (pdf is PDFConvData && (pdf as PDFConvData).Default)
