@@ -212,7 +212,7 @@ namespace Zaltenor.SmartFormats.Converters
             Font font = new Font("Times Roman", 8, GraphicsUnit.Point);
             try
             {
-                float width = (float)pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
+                float width = pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
 
                 TextElement textElement = new TextElement(0, 0, attachment_name, font);
                 textElement.ForeColor = Color.Black;
@@ -256,7 +256,7 @@ namespace Zaltenor.SmartFormats.Converters
             {
                 Font font = new Font("Times Roman", 8, GraphicsUnit.Point);
 
-                float width = (float)pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
+                float width = pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
 
                 TextElement textElement = new TextElement(0, 12, attachmentName, font);
                 textElement.ForeColor = Color.Black;
