@@ -57,22 +57,22 @@ namespace Zaltenor.SmartFormats.Converters
             // an empty folder.
             get
             {
-                string tmpFolder = string.Empty;
+                string folder = string.Empty;
                 try
                 {
                     Assembly thisAssembly = typeof(PdfHelper).Assembly;
                     Uri u = new Uri(thisAssembly.CodeBase);
 
-                    tmpFolder = Path.GetDirectoryName(u.LocalPath);
-                    if (!Directory.Exists(tmpFolder))
+                    folder = Path.GetDirectoryName(u.LocalPath);
+                    if (!Directory.Exists(folder))
                     {
-                        tmpFolder = string.Empty;
+                        folder = string.Empty;
                     }
                 }
                 catch
                 { }
 
-                return tmpFolder;
+                return folder;
             }
         }
 
