@@ -51,11 +51,11 @@ namespace Zaltenor.SmartFormats.Converters
             return boolWrapper.Value;
         }
 
-        public static implicit operator BoolWrapper(bool boolWrapper)
+        public static implicit operator BoolWrapper(bool value)
         {
             // Each conversion from bool creates a new wrapper, so the resulting object is not
             // shared with any other.
-            return new BoolWrapper{Value = boolWrapper};
+            return new BoolWrapper{Value = value};
         }
     }
 }
