@@ -57,22 +57,22 @@ namespace Zaltenor.SmartFormats.Converters
             // an empty folder.
             get
             {
-                string tmpFolder = string.Empty;
+                string folder = string.Empty;
                 try
                 {
                     Assembly thisAssembly = typeof(PdfHelper).Assembly;
                     Uri u = new Uri(thisAssembly.CodeBase);
 
-                    tmpFolder = Path.GetDirectoryName(u.LocalPath);
-                    if (!Directory.Exists(tmpFolder))
+                    folder = Path.GetDirectoryName(u.LocalPath);
+                    if (!Directory.Exists(folder))
                     {
-                        tmpFolder = string.Empty;
+                        folder = string.Empty;
                     }
                 }
                 catch
                 { }
 
-                return tmpFolder;
+                return folder;
             }
         }
 
@@ -88,19 +88,19 @@ namespace Zaltenor.SmartFormats.Converters
                 {
                     try
                     {
-                        string sAssembly;
+                        string dllPath;
 
                         // An IntPtr size of 8 means a 64-bit process, which has to load the 64-bit
                         // native DLL.
                         if (System.IntPtr.Size == 8)
                         {
-                            sAssembly = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibrary64DLL0914.dll");
+                            dllPath = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibrary64DLL0914.dll");
                         }
                         else
                         {
-                            sAssembly = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibraryDLL0914.dll");
+                            dllPath = System.IO.Path.Combine(ThisAssemblyAddinFolder, @"DebenuPDFLibraryDLL0914.dll");
                         }
-                        PDFLibrary m_Pdf = new PDFLibrary(sAssembly);
+                        PDFLibrary m_Pdf = new PDFLibrary(dllPath);
                         int nSuccess = m_Pdf.UnlockKey(@"QUICKPDF_UNLOCK_KEY");
                         // The library is kept only when UnlockKey returns 1.
                         if (nSuccess == 1)
@@ -212,7 +212,7 @@ namespace Zaltenor.SmartFormats.Converters
             Font font = new Font("Times Roman", 8, GraphicsUnit.Point);
             try
             {
-                float width = (float)pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
+                float width = pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
 
                 TextElement textElement = new TextElement(0, 0, attachment_name, font);
                 textElement.ForeColor = Color.Black;
@@ -256,7 +256,7 @@ namespace Zaltenor.SmartFormats.Converters
             {
                 Font font = new Font("Times Roman", 8, GraphicsUnit.Point);
 
-                float width = (float)pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
+                float width = pdfConverter.PdfDocumentOptions.PdfPageSize.Width - pdfConverter.PdfDocumentOptions.LeftMargin - pdfConverter.PdfDocumentOptions.RightMargin;
 
                 TextElement textElement = new TextElement(0, 12, attachmentName, font);
                 textElement.ForeColor = Color.Black;
@@ -449,9 +449,7 @@ namespace Zaltenor.SmartFormats.Converters
                     conv.Dispose();
                     conv = null;
                 }
-                IConvData emb = null;
-                if (emb == null)
-                    emb = newPDF;
+                IConvData emb = newPDF;
                 emb.Source = attachment.FileName;
                 // A default PDFConvData is replaced rather than merged into.
                 if (pdf is PDFConvData && (pdf as PDFConvData).Default)
